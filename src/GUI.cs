@@ -55,6 +55,7 @@ namespace Ixviren
         private void GUI_Load(object sender, EventArgs e)
         {
             this.comboBox1.KeyPress += this.comboBox1_KeyPress;
+            this.Resize += new EventHandler(GUI_Resize);
             profile.bot.TheRTB = this.richTextBox1;
             profile.bot.gui = true;
             this.listView1.DoubleClick += this.listView1_DoubleClick;

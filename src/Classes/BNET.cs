@@ -14,7 +14,6 @@ using System.Linq;
 using BNSharp.BattleNet;
 using System.Windows.Forms;
 using System.Threading;
-using Ixviren.HoarFrost;
 using Ixviren.Structs;
 using Ixviren.Forms;
 using System.Drawing;
@@ -144,6 +143,10 @@ namespace Ixviren.Classes
             client.Connected += delegate 
             {
                 r.rtbADD(bot.MainRTB, new message(Color.Green, string.Format("{0} connected to {1}", bot.server.formatname(client.Settings.Username), client.Settings.Server)));
+                if (!bot.gui)
+                {
+                    r.rtbADD(bot.TheRTB, new message(Color.Green, string.Format("Connected to: {0}", client.Settings.Server)));
+                }
                 if (bot.set.logging == true)
                 {
                     logpro(bot, string.Format("{0} connected to {1}", bot.server.formatname(client.Settings.Username), client.Settings.Server));
@@ -173,6 +176,10 @@ namespace Ixviren.Classes
             client.LoginSucceeded += delegate 
             {
                 r.rtbADD(bot.MainRTB, new message(Color.Green, string.Format("Login accepted for: {0}", bot.server.formatname(client.Settings.Username))));
+                if (!bot.gui)
+                {
+                    r.rtbADD(bot.TheRTB, new message(Color.Green, string.Format("Login accepted for: {0}", client.Settings.Username)));
+                }
                 bot.firstjoin = true;
                 if (bot.set.logging == true)
                 {
@@ -379,7 +386,7 @@ namespace Ixviren.Classes
                 logpro(bot, string.Format("{0} disconnected from {1}", bot.server.formatname(client.Settings.Username), client.Settings.Server));
             }
         }
-        private void Window_FormClosing(object sender, FormClosingEventArgs e)
+        public void Window_FormClosing(object sender, FormClosingEventArgs e)
         {
             bot.thewin = false;
             // Cancelling the close keeps the form object alive so window(true) can show it again
@@ -515,9 +522,9 @@ namespace Ixviren.Classes
                         }
                     }
 
-                    // Several commands can be chained with semicolons; pieces after the first lose
-                    // their leading character to match a "; " separator, and pieces of one
-                    // character or less are not run.
+                    // Several commands can be chained with semicolons; a non-empty first piece runs
+                    // as it is, pieces after the first lose their leading character to match a
+                    // "; " separator, and pieces of one character or less are not run.
                     if (cmd.Contains(";"))
                     {
                         char[] splitter = "; ".ToCharArray();
@@ -531,6 +538,10 @@ namespace Ixviren.Classes
                                     commands[i] = commands[i].Substring(1);
                                     bot.commands(user, commands[i], false);
                                 }
+                            }
+                            else if (!String.IsNullOrEmpty(commands[i]))
+                            {
+                                bot.commands(user, commands[i], false);
                             }
                         }
                     }
@@ -726,6 +737,10 @@ namespace Ixviren.Classes
                                     commands[i] = commands[i].Substring(1);
                                     bot.commands(user, commands[i],false);
                                 }
+                            }
+                            else if (!String.IsNullOrEmpty(commands[i]))
+                            {
+                                bot.commands(user, commands[i],false);
                             }
                         }
                     }
@@ -961,7 +976,7 @@ namespace Ixviren.Classes
                                     case ">":
                                         if (userping > System.Convert.ToInt32(num))
                                         {
-                                            bot.qtadd("/ban " + e.User.Username + " Pingban (" + userping + ">" + System.Convert.ToInt32(num) + ")", false, "");
+                                            bot.qtadd("/ban " + e.User.Username + " Pingban(" + userping + ">" + System.Convert.ToInt32(num) + ")", false, "");
                                             me.banned = true;
                                             me.bantime = DateTime.Now.Ticks;
                                         }

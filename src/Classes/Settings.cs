@@ -46,5 +46,6 @@ namespace Ixviren.Classes
     public bool automod { get; set; }
     public bool plugban { get; set; }
     public bool IPBan { get; set; }
+    public bool window { get; set; }
   }
 }
