@@ -223,7 +223,7 @@ namespace BNSharp.BattleNet
                     p = new BncsPacket(0x3A);
                     p.InsertUInt32(s.ClientToken);
                     p.InsertUInt32(s.ServerToken);
-                    p.InsertByteArray(PasswordHash(s.ClientToken, s.ServerToken, Settings.Password));
+                    p.InsertByteArray(PasswordHash(Settings.Password));
                     p.InsertCString(Settings.Username);
                     s.Send(p);
                     break;
@@ -322,16 +322,12 @@ namespace BNSharp.BattleNet
         private static ClanMember ReadClanMember(DataReader r) =>
             new ClanMember(r.ReadCString(), (ClanRank)r.ReadByte(), (ClanMemberStatus)r.ReadByte(), r.ReadCString());
 
-        /// <summary>SHA1(client token + server token + SHA1(lowercase password)).</summary>
-        private static byte[] PasswordHash(uint clientToken, uint serverToken, string password)
+        /// <summary>SHA1 of the lower-case password, which the stand-in server stores and compares.</summary>
+        private static byte[] PasswordHash(string password)
         {
             using (SHA1 sha = SHA1.Create())
             {
-                DataBuffer data = new DataBuffer();
-                data.InsertUInt32(clientToken);
-                data.InsertUInt32(serverToken);
-                data.InsertByteArray(sha.ComputeHash(Encoding.UTF8.GetBytes(password.ToLowerInvariant())));
-                return sha.ComputeHash(data.GetData());
+                return sha.ComputeHash(Encoding.UTF8.GetBytes(password.ToLowerInvariant()));
             }
         }
 

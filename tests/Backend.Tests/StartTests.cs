@@ -1,0 +1,34 @@
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Backend.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void Start_makes_a_bot_with_tab_and_list_entry_per_profile()
+        {
+            using (Harness h = new Harness())
+            {
+                h.Start(h.Profile("One"), h.Profile("Two"));
+                Assert.Equal(2, h.Main.bots.Count);
+                Assert.Equal(new[] { "One@USEast", "Two@USEast" }, Harness.Find<TabControl>(h.Main, "tabControl1").TabPages.Cast<TabPage>().Select(p => p.Text));
+                Assert.Equal(new[] { "One@USEast", "Two@USEast" }, Harness.Find<ListBox>(h.Main, "listBox1").Items.Cast<string>());
+                Assert.StartsWith("Ixviren Build 23 By Rowan", h.MainLog);
+                Harness.Until(() => h.MainLog.Contains("Login accepted for: Two@USEast"));
+            }
+        }
+
+        [Fact]
+        public void Start_without_profiles_says_so_in_the_main_log()
+        {
+            using (Harness h = new Harness())
+            {
+                h.Start();
+                Assert.Contains("profiles.xml is missing", h.MainLog);
+                Assert.Empty(h.Main.bots);
+            }
+        }
+    }
+}
