@@ -21,6 +21,7 @@ namespace BNSharp.MBNCSUtil
         public void InsertInt64(long value) => InsertByteArray(BitConverter.GetBytes(value));
         public void InsertByteArray(byte[] data) => m_stream.Write(data, 0, data.Length);
 
+        /// <summary>Writes the text (null as empty) and a terminating zero byte.</summary>
         public void InsertCString(string value)
         {
             InsertByteArray(Encoding.UTF8.GetBytes(value ?? ""));
@@ -31,7 +32,7 @@ namespace BNSharp.MBNCSUtil
         public void InsertDwordString(string value)
         {
             byte[] code = new byte[4];
-            Encoding.ASCII.GetBytes(value ?? "", 0, Math.Min(4, (value ?? "").Length), code, 0);
+            Encoding.ASCII.GetBytes(value, 0, Math.Min(4, value.Length), code, 0);
             InsertByteArray(code);
         }
 

@@ -30,13 +30,16 @@ namespace BNSharp.Net
 
         public void Send(byte[] data, int index, int length) => m_socket.Send(data, index, length, SocketFlags.None);
 
+        /// <summary>A socket that the peer closed or reset reads as null.</summary>
         public byte[] Receive(byte[] buffer, int index, int length)
         {
             for (int read = 0; read < length;)
             {
-                int n = m_socket.Receive(buffer, index + read, length - read, SocketFlags.None);
-                if (n == 0)
+                int n = m_socket.Receive(buffer, index + read, length - read, SocketFlags.None, out SocketError error);
+                if (n == 0 || error == SocketError.ConnectionReset)
                     return null;
+                if (error != SocketError.Success)
+                    throw new SocketException((int)error);
                 read += n;
             }
             return buffer;
