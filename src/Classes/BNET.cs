@@ -372,7 +372,8 @@ namespace Ixviren.Classes
             // that has entered chat or failed a login starts the reconnect timer.
             if (bot.forcereconnect)
             {
-                ReconnectTimer.Enabled = true;
+                // Started on the UI thread: this event comes on the client's thread, where a Forms timer never ticks.
+                Window.Invoke(new frmBot.EmptyDelegate(delegate { ReconnectTimer.Enabled = true; }));
                 r.rtbADD(bot.MainRTB, new message(Color.Yellow, string.Format("Reconnecting in 30 seconds")));
             }
             // The red disconnect line is shown whether or not a reconnect is scheduled.
@@ -1227,7 +1228,7 @@ namespace Ixviren.Classes
                 bot.firstjoin = false;
                 bot.currentchan = e.Text;
             }
-            else if (!bot.firstjoin && e.Text.ToLower() != bot.currentchan && e.Text.ToLower() != client.Settings.HomeChannel.ToLower())
+            else if (!bot.firstjoin && e.Text.ToLower() != bot.currentchan.ToLower() && e.Text.ToLower() != client.Settings.HomeChannel.ToLower())
             {
                 bot.qtadd("/join " + bot.currentchan, false, null);
                 bot.currentchan = e.Text;

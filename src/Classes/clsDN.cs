@@ -25,13 +25,29 @@ namespace Ixviren.Classes
             this.o = o;
             this.bots = bots;
             // The 1 ms interval keeps the queue polled continuously. Elapsed runs on thread-pool
-            // threads, and ticks can overlap.
+            // threads; a tick that finds another still running skips.
             t.Interval = 1;
             t.Elapsed += new ElapsedEventHandler(t_Elapsed);
             t.Enabled = true;
         }
 
         private void t_Elapsed(object sender, ElapsedEventArgs e)
+        {
+            // A tick that overlaps a running one skips: two at once sent, or dropped, the same line twice.
+            if (System.Threading.Monitor.TryEnter(q))
+            {
+                try
+                {
+                    send();
+                }
+                finally
+                {
+                    System.Threading.Monitor.Exit(q);
+                }
+            }
+        }
+
+        private void send()
         {
             if (q.Count > 0)
             {
@@ -72,7 +88,7 @@ namespace Ixviren.Classes
                                     {
                                         bots[i].bot.chan.ForEach(delegate(clsChannel g)
                                         {
-                                            if (q[0].ToString().Split(new char[] { ' ' })[1].ToLower() == g.username.ToLower())
+                                            if (bots[i].bot.server.formatname(q[0].ToString().Split(new char[] { ' ' })[1]).ToLower() == g.username.ToLower())
                                             {
                                                 allowed = true;
                                             }
