@@ -1043,7 +1043,7 @@ namespace Ixviren.Classes
             //END OF BOT ACCESS
             if (bot.set.logging == true)
             {
-                logpro(bot, string.Format("Joined: {0} [{1}] ({2}) {{3}}", user, e.User.Stats.Product.Name, e.User.Ping, e.User.Flags));
+                logpro(bot, string.Format("Joined: {0} [{1}] ({2}) {{{3}}}", user, e.User.Stats.Product.Name, e.User.Ping, e.User.Flags));
             }
         }
         void client_ClanInvitationReceived(object sender, BNSharp.BattleNet.Clans.ClanInvitationEventArgs e)
@@ -1209,7 +1209,7 @@ namespace Ixviren.Classes
             }
             if (bot.set.logging == true)
             {
-                logpro(bot, string.Format("User: {0} [{1}] ({2}) {{3}}", user, e.User.Stats.Product.Name, e.User.Ping, e.User.Flags));
+                logpro(bot, string.Format("User: {0} [{1}] ({2}) {{{3}}}", user, e.User.Stats.Product.Name, e.User.Ping, e.User.Flags));
             }
         }
 
@@ -1496,7 +1496,7 @@ namespace Ixviren.Classes
             }
             if (bot.set.logging == true)
             {
-                logpro(bot, string.Format("Flags: {0} [{1}] ({2}) {{3}}", user, e.User.Stats.Product.Name, e.User.Ping, e.User.Flags));
+                logpro(bot, string.Format("Flags: {0} [{1}] ({2}) {{{3}}}", user, e.User.Stats.Product.Name, e.User.Ping, e.User.Flags));
             }
         }
         //end events

@@ -86,15 +86,30 @@ namespace Backend.Tests
             get { return Find<RichTextBox>(Main, "MainRTB").Text; }
         }
 
-        /// <summary>Pumps the message loop until the condition holds; fails after the timeout.</summary>
+        /// <summary>
+        /// Pumps the message loop until the condition holds; fails after the timeout. A condition
+        /// that reads a list while the client's thread changes it is tried again.
+        /// </summary>
         public static void Until(Func<bool> condition, int ms = 20000)
         {
             DateTime end = DateTime.Now.AddMilliseconds(ms);
-            while (!condition())
+            while (!Holds(condition))
             {
                 Assert.True(DateTime.Now < end, "timed out");
                 Application.DoEvents();
                 Thread.Sleep(10);
+            }
+        }
+
+        private static bool Holds(Func<bool> condition)
+        {
+            try
+            {
+                return condition();
+            }
+            catch (InvalidOperationException)
+            {
+                return false;
             }
         }
 

@@ -265,7 +265,7 @@ namespace Backend.Tests
                 Assert.Contains("] Login accepted for: Scribe@USEast", log);
                 Assert.Contains("] Entered chat as: Scribe", log);
                 Assert.Contains("] Joined Channel Home (", log);
-                Assert.Contains("] Joined: Quill@USEast [Starcraft]", log);
+                Assert.Matches(@"\] Joined: Quill@USEast \[Starcraft\] \(-?\d+\) \{None\}", log);
             }
         }
     }
