@@ -85,7 +85,8 @@ namespace Backend.Tests
                 click("One@USEast", "Say...");
                 t.Dispose();
                 Assert.Equal("One@USEast", caption);
-                Harness.Until(() => peer.Has("TALK One hello from the list"));
+                // The shared queue sends it through whichever bot has the credit.
+                Harness.Until(() => peer.Lines.Any(l => l.StartsWith("TALK ") && l.EndsWith(" hello from the list")));
 
                 // A profile that runs in its own window: hidden at start, Show/Hide toggle it, closing hides it.
                 Assert.False(w.Window.Visible);
