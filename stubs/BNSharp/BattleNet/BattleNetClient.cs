@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -130,9 +131,30 @@ namespace BNSharp.BattleNet
             if (!session.Finish())
                 return;
             if (error != null)
-                Error?.Invoke(this, new ErrorEventArgs(error));
+                Raise(Error, new ErrorEventArgs(error));
             session.Connection.Close();
-            Disconnected?.Invoke(this, EventArgs.Empty);
+            Raise(Disconnected, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Fires every handler of an event, each regardless of exceptions raised by the ones before it;
+        /// a handler's exception is written to the console and the connection goes on.
+        /// </summary>
+        private void Raise(Delegate handlers, EventArgs e)
+        {
+            if (handlers == null)
+                return;
+            foreach (Delegate handler in handlers.GetInvocationList())
+            {
+                try
+                {
+                    handler.DynamicInvoke(this, e);
+                }
+                catch (TargetInvocationException ex)
+                {
+                    Console.WriteLine("BattleNetClient: an event handler threw: " + ex.InnerException);
+                }
+            }
         }
 
         private void Run(Session s)
@@ -156,7 +178,7 @@ namespace BNSharp.BattleNet
                     End(s, "The proxy refused the connection.");
                     return;
                 }
-                Connected?.Invoke(this, EventArgs.Empty);
+                Raise(Connected, EventArgs.Empty);
 
                 s.Send(new byte[] { 0x01 });
                 BncsPacket p = new BncsPacket(0x50);
@@ -216,10 +238,10 @@ namespace BNSharp.BattleNet
                     string info = r.ReadCString();
                     if (result != 0)
                     {
-                        ClientCheckFailed?.Invoke(this, new ClientCheckFailedEventArgs(info));
+                        Raise(ClientCheckFailed, new ClientCheckFailedEventArgs(info));
                         break;
                     }
-                    ClientCheckPassed?.Invoke(this, EventArgs.Empty);
+                    Raise(ClientCheckPassed, EventArgs.Empty);
                     p = new BncsPacket(0x3A);
                     p.InsertUInt32(s.ClientToken);
                     p.InsertUInt32(s.ServerToken);
@@ -234,17 +256,17 @@ namespace BNSharp.BattleNet
                     {
                         LoginFailureReason reason = status == 1 ? LoginFailureReason.AccountDoesNotExist
                             : status == 2 ? LoginFailureReason.InvalidPassword : LoginFailureReason.Other;
-                        LoginFailed?.Invoke(this, new LoginFailedEventArgs(reason, status, description));
+                        Raise(LoginFailed, new LoginFailedEventArgs(reason, status, description));
                         break;
                     }
-                    LoginSucceeded?.Invoke(this, EventArgs.Empty);
+                    Raise(LoginSucceeded, EventArgs.Empty);
                     p = new BncsPacket(0x0A);
                     p.InsertCString(Settings.Username);
                     p.InsertCString("");
                     s.Send(p);
                     break;
                 case 0x0A: // SID_ENTERCHAT
-                    EnteredChat?.Invoke(this, new EnteredChatEventArgs(r.ReadCString(), r.ReadCString(), r.ReadCString()));
+                    Raise(EnteredChat, new EnteredChatEventArgs(r.ReadCString(), r.ReadCString(), r.ReadCString()));
                     p = new BncsPacket(0x0C);
                     p.InsertInt32(0x01);
                     p.InsertCString(Settings.HomeChannel);
@@ -258,7 +280,7 @@ namespace BNSharp.BattleNet
                     ChatEvent(eventId, flags, ping, r.ReadCString(), r.ReadCString());
                     break;
                 case 0x59: // SID_SETEMAIL
-                    Information?.Invoke(this, new InformationEventArgs(EmailRequest));
+                    Raise(Information, new InformationEventArgs(EmailRequest));
                     break;
                 case 0x26: // SID_READUSERDATA
                     r.ReadInt32();
@@ -273,23 +295,23 @@ namespace BNSharp.BattleNet
                     UserProfile profile = new UserProfile(request.Username);
                     foreach (UserProfileKey key in request.Keys)
                         profile.Set(key, r.ReadCString());
-                    UserProfileReceived?.Invoke(this, new UserProfileEventArgs(profile));
+                    Raise(UserProfileReceived, new UserProfileEventArgs(profile));
                     break;
                 case 0x79: // SID_CLANINVITATIONRESPONSE
-                    ClanInvitationReceived?.Invoke(this, new ClanInvitationEventArgs(r.ReadInt32(), r.ReadDwordString(), r.ReadCString(), r.ReadCString()));
+                    Raise(ClanInvitationReceived, new ClanInvitationEventArgs(r.ReadInt32(), r.ReadDwordString(), r.ReadCString(), r.ReadCString()));
                     break;
                 case 0x7D: // SID_CLANMEMBERLIST
                     r.ReadInt32();
                     List<ClanMember> members = new List<ClanMember>();
                     for (int count = r.ReadByte(); count > 0; count--)
                         members.Add(ReadClanMember(r));
-                    ClanMemberListReceived?.Invoke(this, new ClanMemberListEventArgs(members));
+                    Raise(ClanMemberListReceived, new ClanMemberListEventArgs(members));
                     break;
                 case 0x7E: // SID_CLANMEMBERREMOVED
-                    ClanMemberQuit?.Invoke(this, new ClanMemberStatusEventArgs(new ClanMember(r.ReadCString())));
+                    Raise(ClanMemberQuit, new ClanMemberStatusEventArgs(new ClanMember(r.ReadCString())));
                     break;
                 case 0x7F: // SID_CLANMEMBERSTATUSCHANGE
-                    ClanMemberStatusChanged?.Invoke(this, new ClanMemberStatusEventArgs(ReadClanMember(r)));
+                    Raise(ClanMemberStatusChanged, new ClanMemberStatusEventArgs(ReadClanMember(r)));
                     break;
             }
         }
@@ -301,21 +323,21 @@ namespace BNSharp.BattleNet
             ServerChatEventArgs Server() => new ServerChatEventArgs(text, (int)flags);
             switch (id)
             {
-                case 0x01: UserShown?.Invoke(this, User()); break;
-                case 0x02: UserJoined?.Invoke(this, User()); break;
-                case 0x03: UserLeft?.Invoke(this, User()); break;
-                case 0x04: WhisperReceived?.Invoke(this, Message()); break;
-                case 0x05: UserSpoke?.Invoke(this, Message()); break;
-                case 0x06: ServerBroadcast?.Invoke(this, Server()); break;
-                case 0x07: JoinedChannel?.Invoke(this, Server()); break;
-                case 0x09: UserFlagsChanged?.Invoke(this, User()); break;
-                case 0x0A: WhisperSent?.Invoke(this, Message()); break;
-                case 0x0D: ChannelWasFull?.Invoke(this, Server()); break;
-                case 0x0E: ChannelDidNotExist?.Invoke(this, Server()); break;
-                case 0x0F: ChannelWasRestricted?.Invoke(this, Server()); break;
-                case 0x12: InformationReceived?.Invoke(this, Server()); break;
-                case 0x13: ServerErrorReceived?.Invoke(this, Server()); break;
-                case 0x17: UserEmoted?.Invoke(this, Message()); break;
+                case 0x01: Raise(UserShown, User()); break;
+                case 0x02: Raise(UserJoined, User()); break;
+                case 0x03: Raise(UserLeft, User()); break;
+                case 0x04: Raise(WhisperReceived, Message()); break;
+                case 0x05: Raise(UserSpoke, Message()); break;
+                case 0x06: Raise(ServerBroadcast, Server()); break;
+                case 0x07: Raise(JoinedChannel, Server()); break;
+                case 0x09: Raise(UserFlagsChanged, User()); break;
+                case 0x0A: Raise(WhisperSent, Message()); break;
+                case 0x0D: Raise(ChannelWasFull, Server()); break;
+                case 0x0E: Raise(ChannelDidNotExist, Server()); break;
+                case 0x0F: Raise(ChannelWasRestricted, Server()); break;
+                case 0x12: Raise(InformationReceived, Server()); break;
+                case 0x13: Raise(ServerErrorReceived, Server()); break;
+                case 0x17: Raise(UserEmoted, Message()); break;
             }
         }
 
