@@ -67,8 +67,8 @@ namespace Ixviren.Classes
         /// </summary>
         public BattleNetClient client;
         /// <summary>
-        /// Windows Forms timer, so its Tick runs on the UI thread; only client_Disconnected enables
-        /// it, and each tick acts only while bot.forcereconnect is true.
+        /// Windows Forms timer, so its Tick runs on the UI thread; client_Disconnected enables it,
+        /// client_EnteredChat stops it, and each tick acts only while bot.forcereconnect is true.
         /// </summary>
         System.Windows.Forms.Timer ReconnectTimer = new System.Windows.Forms.Timer();
         //end objects
@@ -233,8 +233,9 @@ namespace Ixviren.Classes
         //events
         void ReconnectTimer_Tick(object sender, EventArgs e)
         {
-            // Each 30-second tick toggles the connection: a tick that finds the client connected
-            // closes it, and a tick that finds it disconnected connects it.
+            // Each 30-second tick until the bot enters chat toggles the connection: a tick that
+            // finds the client connected (hanging before chat) closes it, and a tick that finds it
+            // disconnected connects it.
             if (bot.forcereconnect)
             {
                 if (client.IsConnected)
@@ -1154,8 +1155,10 @@ namespace Ixviren.Classes
 
         void client_EnteredChat(object sender, EnteredChatEventArgs e)
         {
-            // Entering chat arms automatic reconnection for any later disconnect.
+            // Entering chat arms automatic reconnection for any later disconnect, and stops the
+            // timer of the last one, on the UI thread as client_Disconnected starts it.
             bot.forcereconnect = true;
+            Window.Invoke(new frmBot.EmptyDelegate(delegate { ReconnectTimer.Enabled = false; }));
 
             if (pWinUP != null)
             {

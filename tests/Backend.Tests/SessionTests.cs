@@ -161,8 +161,8 @@ namespace Backend.Tests
                 Type(h, "/cq");
                 Assert.Empty(b.bot.queue);
                 Type(h, "/home");
-                Harness.Until(() => h.Server.Members("Home").Contains("Typist"), 2000);
-                Assert.Equal("Home", b.bot.currentchan);
+                // The bot's thread may still be finishing the kick's channel change: wait for its join.
+                Harness.Until(() => h.Server.Members("Home").Contains("Typist") && b.bot.currentchan == "Home", 2000);
 
                 Type(h, "/profile Boss@USEast");
                 Harness.Until(() => Tab(h).Contains("Information for Boss"));
@@ -225,6 +225,10 @@ namespace Backend.Tests
                 Stopwatch clock = Stopwatch.StartNew();
                 Harness.Until(() => h.Server.Members("Home").Contains("Comeback"), 40000);
                 Assert.InRange(clock.ElapsedMilliseconds, 25000, 40000);
+                Assert.Equal(2, Count(Tab(h), "Login accepted for: Comeback@USEast"));
+                // Once in chat again, the timer's next tick leaves the connection alone.
+                Harness.Pump(35000);
+                Assert.Contains("Comeback", h.Server.Members("Home"));
                 Assert.Equal(2, Count(Tab(h), "Login accepted for: Comeback@USEast"));
             }
         }
