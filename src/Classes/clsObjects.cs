@@ -270,11 +270,11 @@ namespace Ixviren.Classes
         }
 
         /// <summary>
-        /// The first tag pattern ('*' and '?' wildcards) that matches the name, or null.
+        /// The first tag pattern ('*' and '?' wildcards) that matches the name without its realm, or null.
         /// </summary>
         public string tbget(string user)
         {
-            return tags.Find(t => Regex.IsMatch(user, "^" + Regex.Escape(t).Replace("\\*", ".*").Replace("\\?", ".") + "$", RegexOptions.IgnoreCase));
+            return tags.Find(t => Regex.IsMatch(formatforcheck(user), "^" + Regex.Escape(t).Replace("\\*", ".*").Replace("\\?", ".") + "$", RegexOptions.IgnoreCase));
         }
 
         /// <summary>
@@ -311,8 +311,12 @@ namespace Ixviren.Classes
                 case "ban":
                 case "kick":
                 case "unban":
-                case "join":
                     qtadd("/" + w[0].ToLower() + " " + arg, false, null);
+                    break;
+                case "join":
+                    // Set before the join, as GUI's /home does, so JoinedChannel keeps the bot there.
+                    currentchan = arg;
+                    qtadd("/join " + arg, false, null);
                     break;
                 case "home":
                     qtadd("/join " + set.HomeChannel, false, null);

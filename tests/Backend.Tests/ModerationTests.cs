@@ -72,6 +72,14 @@ namespace Backend.Tests
                     && Out(b, "Lockdown: Off", master, "TALK Modbot Lockdown: Off"));
                 Assert.False(b.bot.set.lockdown);
                 Assert.False(Queued(b, "/w Nobody"));
+
+                // Told to join another channel, the bot stays there.
+                master.Say("!join Other");
+                Harness.Until(() => h.MainLog.Contains("joined channel: Other"), 40000);
+                Assert.False(Queued(b, "/join Home"));
+                Harness.Pump(1000);
+                Assert.Contains(Name, h.Server.Members("Other"));
+                Assert.Equal("Other", b.bot.currentchan);
             }
         }
 
@@ -158,7 +166,7 @@ namespace Backend.Tests
         {
             using (Harness h = new Harness())
             {
-                Settings set = Profile(h, "tag *spam*");
+                Settings set = Profile(h, "tag *spam*", "tag *bot");
                 set.pingban = true;
                 set.pingbans = "<0,=0";
                 BNET b = h.Joined(set);
@@ -174,7 +182,8 @@ namespace Backend.Tests
                 b.bot.set.pingban = false;
                 h.User("Nice");
                 h.User("SpamKing");
-                Harness.Until(() => Banned(b, watch, "SpamKing", "Tagban: *spam*"));
+                h.User("Robot");
+                Harness.Until(() => Banned(b, watch, "SpamKing", "Tagban: *spam*") && Banned(b, watch, "Robot", "Tagban: *bot"));
 
                 b.bot.set.lockdown = true;
                 Peer locked = h.User("Locked");
@@ -261,7 +270,10 @@ namespace Backend.Tests
                 Peer boss = h.User("Boss", "Club");
                 boss.Say("/ban " + Name);
                 Harness.Until(() => boss.Has("INFO " + Name + " was banned"));
-                h.User("Master").Say("!join Secret; join Packed; join Club");
+                // Lines typed in the chat tab: they leave currentchan as it is.
+                b.bot.qtadd("/join Secret", false, null);
+                b.bot.qtadd("/join Packed", false, null);
+                b.bot.qtadd("/join Club", false, null);
                 Harness.Until(() => b.bot.queue.ToArray().Count(l => "/join Home".Equals(l)) == 3, 15000);
                 Assert.Equal("Home", b.bot.currentchan);
                 Assert.Equal(new[] { "P1", "P2" }, h.Server.Members("Packed"));
@@ -275,8 +287,9 @@ namespace Backend.Tests
             {
                 BNET b = h.Joined(Profile(h));
                 Peer master = h.User("Master");
+                string ver = new interfaceControl().ver;
                 master.Say("/w " + Name + " !ver; uptime; os");
-                Harness.Until(() => Out(b, "/w Master Ixviren Build 23 By Rowan", master, "WHISPER Modbot Ixviren Build 23 By Rowan")
+                Harness.Until(() => Out(b, "/w Master " + ver, master, "WHISPER Modbot " + ver)
                     && (Queued(b, "/w Master Uptime: 0 day(s), 0 hour(s), 0 minutes(s), ") || master.Has("WHISPER Modbot Uptime: 0 day(s), 0 hour(s), 0 minutes(s), "))
                     && Out(b, "/w Master Operating system not supported.", master, "WHISPER Modbot Operating system not supported."));
             }
