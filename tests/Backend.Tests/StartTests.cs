@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Windows.Forms;
+using Ixviren.Classes;
 using Xunit;
 
 namespace Backend.Tests
@@ -15,7 +16,7 @@ namespace Backend.Tests
                 Assert.Equal(2, h.Main.bots.Count);
                 Assert.Equal(new[] { "One@USEast", "Two@USEast" }, Harness.Find<TabControl>(h.Main, "tabControl1").TabPages.Cast<TabPage>().Select(p => p.Text));
                 Assert.Equal(new[] { "One@USEast", "Two@USEast" }, Harness.Find<ListBox>(h.Main, "listBox1").Items.Cast<string>());
-                Assert.StartsWith("Ixviren Build 23 By Rowan", h.MainLog);
+                Assert.StartsWith(new interfaceControl().ver, h.MainLog);
                 Harness.Until(() => h.MainLog.Contains("Login accepted for: Two@USEast"));
             }
         }
