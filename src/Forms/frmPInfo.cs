@@ -13,8 +13,9 @@ namespace Ixviren.Forms {
 		}
 		private void frmPInfo_Load(object sender, EventArgs e) {
 			Text = String.Format("{0} Profile: {1}",r.botname,p.bot.server.formatname(p.bot.set.Username));
-			// Every pWinUP the bot raises reruns dopro with the BNET the event passes.
+			// Every pWinUP the bot raises reruns dopro with the BNET the event passes, until the form closes.
 			p.pWinUP += p_pWinUP;
+			FormClosed += delegate { p.pWinUP -= p_pWinUP; };
 			dopro(p);
 		}
 

@@ -111,6 +111,11 @@ namespace Backend.Tests
                 Assert.Equal("Home", rows["Current Channel"]);
                 Assert.Equal("Master@USEast", rows["Master"]);
                 Assert.Equal("On", rows["Connection Status"]);
+
+                // A fresh logon raises pWinUP again: the closed form no longer takes it, so the rest of EnteredChat runs.
+                DateTime closed = DateTime.Now;
+                one.client.Connect();
+                Harness.Until(() => one.bot.CTIME >= closed);
             }
         }
 
