@@ -345,9 +345,8 @@ namespace Ixviren.Classes
                         }
                         else
                         {
-                            // The backslash prefix always strips two characters, whatever the
-                            // trigger length.
-                            cmd = e.Text.Substring(2);
+                            // The backslash prefix is one character, whatever the trigger length.
+                            cmd = e.Text.Substring(1);
                         }
                     }
                     // Several commands can be chained with ';'. Each part after the first loses
@@ -682,7 +681,7 @@ namespace Ixviren.Classes
                 bot.firstjoin = false;
                 bot.currentchan = e.Text;
             }
-            else if (!bot.firstjoin && e.Text.ToLower() != bot.currentchan && e.Text.ToLower() != client.Settings.HomeChannel.ToLower())
+            else if (!bot.firstjoin && e.Text.ToLower() != bot.currentchan.ToLower() && e.Text.ToLower() != client.Settings.HomeChannel.ToLower())
             {
                 // currentchan must be read for this join before it is overwritten on the next
                 // line, so the bot heads back to the channel it was in rather than the one it was
@@ -874,7 +873,7 @@ namespace Ixviren.Classes
                     }
                     else
                     {
-                        cmd = e.Text.Substring(2);
+                        cmd = e.Text.Substring(1);
                     }
                     if (cmd.Contains(";"))
                     {
@@ -882,10 +881,10 @@ namespace Ixviren.Classes
                         string[] multi = cmd.Split(charSeparators);
                         for (int i = 0; i != multi.Length; i++)
                         {
-                            if (i > 0)
+                            if (i > 0 && multi[i].Length > 0)
                             {
-                                // Unlike the channel path, every part after the first loses its
-                                // first character, with no length check.
+                                // Unlike the channel path, every non-empty part after the first
+                                // loses its first character and runs, however short.
                                 multi[i] = multi[i].Substring(1);
                             }
                             bot.commands(user, multi[i], true);

@@ -292,8 +292,8 @@ namespace Ixviren.Classes
             try
             {
 
-                // Members are appended to whatever bot.clan already holds; nothing here clears the
-                // list or checks for a name already present.
+                // The list replaces whatever bot.clan held, as it is sent again on each logon.
+                bot.clan.Clear();
                 for (int i = 0; i != e.Members.Count; i++)
                 {
                     bot.clan.Add(new clsClan(e.Members[i].Username, e.Members[i].Location, e.Members[i].CurrentStatus, e.Members[i].Rank));
@@ -520,7 +520,7 @@ namespace Ixviren.Classes
                         }
                         else
                         {
-                            cmd = e.Text.Substring(2);
+                            cmd = e.Text.Substring(1);
                         }
                     }
 
@@ -722,7 +722,7 @@ namespace Ixviren.Classes
                         }
                         else
                         {
-                            cmd = e.Text.Substring(2);
+                            cmd = e.Text.Substring(1);
                         }
                     }
 
@@ -1008,11 +1008,12 @@ namespace Ixviren.Classes
                         //end of ping bans
 
                         //autoban
+                        if (time - me.bantime <= 5000000)
+                        {
+                            // The ping rules above have just banned this join: one ban for one join.
+                        }
                         else if (bot.dbget(user) == -1)
                         {
-                            // The else-if chain hangs on the ping-ban test, so the autoban, tagban
-                            // and ban-evasion branches run only when ping banning is off or the
-                            // user is already marked banned.
                             bot.qtadd("/ban " + e.User.Username + " Autoban", false, "");
                             me.banned = true;
                             me.bantime = DateTime.Now.Ticks;
@@ -1127,10 +1128,10 @@ namespace Ixviren.Classes
 
         void client_LoginFailed(object sender, LoginFailedEventArgs e)
         {
-            // A failed login arms automatic reconnection and immediately starts a new connection
-            // attempt, so a later drop also uses the reconnect timer.
+            // A failed login arms automatic reconnection and closes the connection, so the reconnect
+            // timer that client_Disconnected starts tries again in 30 seconds.
             bot.forcereconnect = true;
-            client.Connect();
+            client.Close();
             if (bot.set.logging == true)
             {
                 logpro(bot, "Login Failed.");
@@ -1184,10 +1185,10 @@ namespace Ixviren.Classes
         {
             string user = bot.server.formatname(e.User.Username);
             string[] stat = e.User.Stats.LiteralText.Split(' ');
-            // Seeing its own name with ops flags sets iamops; nothing in this handler clears it.
-            if (bot.server.formatname(bot.set.Username).ToLower() == user.ToLower() && bot.isops(e))
+            // Seeing its own name sets iamops to whether it has ops flags, as in every channel it joins.
+            if (bot.server.formatname(bot.set.Username).ToLower() == user.ToLower())
             {
-                bot.iamops = true;
+                bot.iamops = bot.isops(e);
             }
             clsChannel me = bot.chan.Find(u => u.username.ToLower() == user.ToLower());
             if (me == null)
@@ -1429,17 +1430,17 @@ namespace Ixviren.Classes
                     }
                     else
                     {
-                        cmd = e.Text.Substring(2);
+                        cmd = e.Text.Substring(1);
                     }
                     if (cmd.Contains(";"))
                     {
                         char[] splitter = "; ".ToCharArray();
                         string[] commands = cmd.Split(';');
-                        // Each piece is passed to bot.commands, and pieces after the first lose
-                        // their leading character to match a "; " separator.
+                        // Each piece is passed to bot.commands, and non-empty pieces after the first
+                        // lose their leading character to match a "; " separator.
                         for (int i = 0; i != commands.Length; i++)
                         {
-                            if (i > 0)
+                            if (i > 0 && commands[i].Length > 0)
                             {
                                 commands[i] = commands[i].Substring(1);
                             }
@@ -1472,11 +1473,11 @@ namespace Ixviren.Classes
         {
             string user = bot.server.formatname(e.User.Username);
             string[] stat = e.User.Stats.LiteralText.Split(' ');
-            // Like client_UserShown, a flags update on the bot's own name that includes ops sets
-            // iamops.
-            if (bot.server.formatname(bot.set.Username).ToLower() == user.ToLower() && bot.isops(e))
+            // Like client_UserShown, a flags update on the bot's own name sets iamops to whether
+            // it includes ops, so ops that are lost are known.
+            if (bot.server.formatname(bot.set.Username).ToLower() == user.ToLower())
             {
-                bot.iamops = true;
+                bot.iamops = bot.isops(e);
             }
             clsChannel me = bot.chan.Find(u => u.username.ToLower() == user.ToLower());
             if (me == null)

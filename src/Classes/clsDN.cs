@@ -18,7 +18,8 @@ namespace Ixviren.Classes
         public clsObjects o;
         public List<BNET> bots;
         public System.Timers.Timer t = new System.Timers.Timer();
-        public ArrayList q = new ArrayList();
+        // Every bot's handlers and the chat tabs add to it on their own threads while ticks remove from it.
+        public ArrayList q = ArrayList.Synchronized(new ArrayList());
 
         public clsDN(clsObjects o, List<BNET> bots)
         {

@@ -114,8 +114,7 @@ namespace Ixviren.Classes
             server.Add("211.233.0.80".ToLower());
             theconvert.Add("Asia");
 
-            // An unlisted server leaves sm null. In that case converttowar3(sm) is also null, and
-            // needfix calls sm.ToLower().
+            // An unlisted server leaves sm null: it has no realm, so names are left as they are.
             sm = servermatch(serv);
             this.product = product;
 
@@ -173,13 +172,14 @@ namespace Ixviren.Classes
         }
 
         /// <summary>
-        /// True when the name already carries either suffix form, compared case-insensitively. For
-        /// example, with sm "USEast", both "bob@useast" and "bob@azeroth" match.
+        /// True when the name already carries either suffix form, compared case-insensitively, or
+        /// when there is no realm to add. For example, with sm "USEast", both "bob@useast" and
+        /// "bob@azeroth" match.
         /// </summary>
         public bool needfix(string username)
         {
             username = username.ToLower();
-            if (username.Contains("@" + sm.ToLower()) || username.Contains(converttowar3(sm).ToLower()))
+            if (sm == null || username.Contains("@" + sm.ToLower()) || username.Contains(converttowar3(sm).ToLower()))
             {
                 return true;
             }
@@ -238,6 +238,11 @@ namespace Ixviren.Classes
                 {
                     username = username.Replace("*", null);
                 }
+            }
+            // An unlisted server has no realm, so there is no suffix to strip.
+            if (sm == null)
+            {
+                return username;
             }
             // Replace is case-sensitive, so only a suffix in exactly the casing formatname
             // produced is stripped.

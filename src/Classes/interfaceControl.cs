@@ -431,6 +431,7 @@ namespace Ixviren.Classes
             dialog.ShowDialog();
             string Response = dialog.InputResponse;
             dialog.Close();
+            dialog.Dispose();
             return Response;
         }
         

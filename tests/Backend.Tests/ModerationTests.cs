@@ -65,7 +65,7 @@ namespace Backend.Tests
                 master.Say("!say a; say b");
                 master.Say("/w " + Name + " !lockdown on");
                 Harness.Until(() => b.bot.set.lockdown);
-                master.Say("\\ lockdown off");
+                master.Say("\\lockdown off");
                 Harness.Until(() => Out(b, "Trigger is set to ! [ Alt + 033 ] ", master, "TALK Modbot Trigger is set to ! [ Alt + 033 ] ")
                     && Out(b, "a", master, "TALK Modbot a") && Out(b, "b", master, "TALK Modbot b")
                     && Out(b, "/w Master Lockdown: On", master, "WHISPER Modbot Lockdown: On")
@@ -179,7 +179,8 @@ namespace Backend.Tests
                 h.User("Over", ping: PingType.MinusOneMs);
                 Harness.Until(() => Banned(b, watch, "Over", "Pingban(-1>-2)"));
 
-                b.bot.set.pingban = false;
+                // Ping banning stays on with a rule that no one meets: the other join rules still apply.
+                b.bot.set.pingbans = "<-1";
                 h.User("Nice");
                 h.User("SpamKing");
                 h.User("Robot");
@@ -195,7 +196,7 @@ namespace Backend.Tests
 
                 // The ping-ban line goes out first: the server applies it.
                 Harness.Until(() => h.Server.Bans("Home").Contains("Minus"), 15000);
-                Assert.False(Queued(b, "/ban Nice") || watch.Has("INFO Nice"));
+                Assert.False(Queued(b, "/ban Nice") || watch.Has("INFO Nice") || Queued(b, "/ban Minus Ban Evasion") || watch.Has("INFO Minus was banned by Modbot (Ban Evasion)."));
             }
         }
 
@@ -288,7 +289,7 @@ namespace Backend.Tests
                 BNET b = h.Joined(Profile(h));
                 Peer master = h.User("Master");
                 string ver = new interfaceControl().ver;
-                master.Say("/w " + Name + " !ver; uptime; os");
+                master.Say("/w " + Name + " !ver;; uptime; os");
                 Harness.Until(() => Out(b, "/w Master " + ver, master, "WHISPER Modbot " + ver)
                     && (Queued(b, "/w Master Uptime: 0 day(s), 0 hour(s), 0 minutes(s), ") || master.Has("WHISPER Modbot Uptime: 0 day(s), 0 hour(s), 0 minutes(s), "))
                     && Out(b, "/w Master Operating system not supported.", master, "WHISPER Modbot Operating system not supported."));

@@ -77,7 +77,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void Wrong_password_fails_the_login_arms_the_reconnect_and_connects_again_at_once()
+        public void Wrong_password_fails_the_login_and_the_timer_tries_again_30_seconds_later()
         {
             using (Harness h = new Harness())
             {
@@ -85,12 +85,15 @@ namespace Backend.Tests
                 Settings set = h.Profile("Locked");
                 set.Password = "wrong";
                 h.Start(set);
-                Harness.Until(() => Count(Tab(h), "Login Failed...InvalidPassword2 Invalid password.") >= 2, 5000);
+                Harness.Until(() => h.MainLog.Contains("Reconnecting in 30 seconds"), 5000);
+                Stopwatch clock = Stopwatch.StartNew();
                 Assert.True(h.Bot().bot.forcereconnect);
-                Assert.True(Count(Tab(h), "Locked@USEast connected to useast.battle.net") >= 2);
+                Assert.False(h.Bot().client.IsConnected);
+                Harness.Until(() => Count(Tab(h), "Login Failed...InvalidPassword2 Invalid password.") == 2, 40000);
+                Assert.InRange(clock.ElapsedMilliseconds, 25000, 40000);
+                Assert.Equal(2, Count(Tab(h), "Locked@USEast connected to useast.battle.net"));
                 Assert.DoesNotContain("Login accepted", Tab(h));
                 Assert.Empty(h.Server.Members("Home"));
-                h.Server.Stop(); // ends the logon loop before the harness closes the bot
             }
         }
 

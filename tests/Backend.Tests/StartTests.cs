@@ -12,12 +12,14 @@ namespace Backend.Tests
         {
             using (Harness h = new Harness())
             {
-                h.Start(h.Profile("One"), h.Profile("Two"));
-                Assert.Equal(2, h.Main.bots.Count);
-                Assert.Equal(new[] { "One@USEast", "Two@USEast" }, Harness.Find<TabControl>(h.Main, "tabControl1").TabPages.Cast<TabPage>().Select(p => p.Text));
-                Assert.Equal(new[] { "One@USEast", "Two@USEast" }, Harness.Find<ListBox>(h.Main, "listBox1").Items.Cast<string>());
+                Settings three = h.Profile("Three");
+                three.Server = "localhost"; // not a listed gateway: no realm, so names stay as they are
+                h.Start(h.Profile("One"), h.Profile("Two"), three);
+                Assert.Equal(3, h.Main.bots.Count);
+                Assert.Equal(new[] { "One@USEast", "Two@USEast", "Three" }, Harness.Find<TabControl>(h.Main, "tabControl1").TabPages.Cast<TabPage>().Select(p => p.Text));
+                Assert.Equal(new[] { "One@USEast", "Two@USEast", "Three" }, Harness.Find<ListBox>(h.Main, "listBox1").Items.Cast<string>());
                 Assert.StartsWith(new interfaceControl().ver, h.MainLog);
-                Harness.Until(() => h.MainLog.Contains("Login accepted for: Two@USEast"));
+                Harness.Until(() => h.MainLog.Contains("Login accepted for: Two@USEast") && h.MainLog.Contains("Login accepted for: Three"));
             }
         }
 
