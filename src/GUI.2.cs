@@ -352,13 +352,16 @@ namespace Ixviren
 						comboBox1.Text = null;
 						break;
 					case "/profile":
-						// Needs a name after "/profile", or commands[1] throws. Any "*" is
-						// stripped from the unformatted name before the request.
-						BNSharp.BattleNet.UserProfileRequest request = new BNSharp.BattleNet.UserProfileRequest(profile.bot.server.unformatname(commands[1]).Replace("*", null));
-						request.Add(BNSharp.BattleNet.UserProfileKey.Description);
-						request.Add(BNSharp.BattleNet.UserProfileKey.Location);
-						request.Add(BNSharp.BattleNet.UserProfileKey.Sex);
-						profile.bot.client.RequestUserProfile(profile.bot.server.unformatname(commands[1]).Replace("*", null), request);
+						// Asks only when a name follows "/profile". Any "*" is stripped from the
+						// unformatted name before the request.
+						if (commands.Length > 1)
+						{
+							BNSharp.BattleNet.UserProfileRequest request = new BNSharp.BattleNet.UserProfileRequest(profile.bot.server.unformatname(commands[1]).Replace("*", null));
+							request.Add(BNSharp.BattleNet.UserProfileKey.Description);
+							request.Add(BNSharp.BattleNet.UserProfileKey.Location);
+							request.Add(BNSharp.BattleNet.UserProfileKey.Sex);
+							profile.bot.client.RequestUserProfile(profile.bot.server.unformatname(commands[1]).Replace("*", null), request);
+						}
 						e.Handled = true;
 						if (comboBox1.Items.Count > 100)
 						{
@@ -433,8 +436,8 @@ namespace Ixviren
 		#region "connection"
 		void client_Disconnected(object sender, EventArgs e)
 		{
-			// The disconnect line is logged only while bot.gui is false.
-			if (!profile.bot.gui)
+			// The disconnect line is logged while this control is the bot's log (bot.gui).
+			if (profile.bot.gui)
 			{
 				r.rtbADD(richTextBox1, new message(Color.Green ,string.Format("Disconnected from {0}", client.Settings.Server)));
 			}

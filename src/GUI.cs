@@ -197,10 +197,15 @@ namespace Ixviren
                             this.profile.bot.queue.Clear();
                             break;
                         case "/profile":
-                            // Needs a second word after /profile. Asterisks are removed from the
-                            // unformatted name, because String.Replace with a null new value
-                            // deletes each match, and the same cleaned name is passed again when
-                            // sending. The reply is printed by client_UserProfileReceived.
+                            // Needs a second word after /profile; without one nothing is asked.
+                            // Asterisks are removed from the unformatted name, because
+                            // String.Replace with a null new value deletes each match, and the same
+                            // cleaned name is passed again when sending. The reply is printed by
+                            // client_UserProfileReceived.
+                            if (WORDS.Length < 2)
+                            {
+                                break;
+                            }
                             BNSharp.BattleNet.UserProfileRequest request = new UserProfileRequest(profile.bot.server.unformatname(WORDS[1]).Replace("*", null));
                             request.Add(UserProfileKey.Description);
                             request.Add(UserProfileKey.Location);

@@ -48,10 +48,12 @@ namespace Ixviren.Forms {
 			LWPA(listView1, "Pingbans", p.bot.set.pingbans);
 			LWPA(listView1, "Lockdown", p.bot.status(p.bot.set.lockdown));
 			LWPA(listView1, "Connection Status",p.bot.status(p.client.IsConnected) );
-			// The uptime row is added only while the client is connected, so Phraseban's position
+			// The uptime row is shown only while the client is connected, so Phraseban's position
 			// in the list depends on connection state.
 			if (p.client.IsConnected) {
 				LWPA(listView1, "Connection Uptime", p.bot.ConnectionUptime());
+			} else {
+				r.lwPREM(listView1, "Connection Uptime");
 			}
 			LWPA(listView1, "Phraseban", p.bot.status(p.bot.set.phraseban));
 		}

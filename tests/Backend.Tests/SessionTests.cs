@@ -167,6 +167,7 @@ namespace Backend.Tests
                 // The bot's thread may still be finishing the kick's channel change: wait for its join.
                 Harness.Until(() => h.Server.Members("Home").Contains("Typist") && b.bot.currentchan == "Home", 2000);
 
+                Type(h, "/profile");
                 Type(h, "/profile Boss@USEast");
                 Harness.Until(() => Tab(h).Contains("Information for Boss"));
                 Assert.Empty(b.bot.queue);

@@ -103,8 +103,15 @@ namespace Backend.Tests
                 var old = Application.OpenForms.OfType<frmPInfo>().ToList();
                 click("One@USEast", "Info");
                 frmPInfo info = Application.OpenForms.OfType<frmPInfo>().Except(old).Single();
-                Harness.Until(() => info.Controls.OfType<ListView>().First().Items.Count > 0);
-                var rows = info.Controls.OfType<ListView>().First().Items.Cast<ListViewItem>().ToDictionary(i => i.Text, i => i.SubItems[1].Text);
+                ListView view = info.Controls.OfType<ListView>().First();
+                Harness.Until(() => view.Items.Count > 0);
+                var rows = view.Items.Cast<ListViewItem>().ToDictionary(i => i.Text, i => i.SubItems[1].Text);
+                Assert.Contains("Connection Uptime", rows.Keys);
+
+                // Disconnected, the open form shows each row once, without the uptime.
+                one.client.Close();
+                Harness.Until(() => view.Items.Cast<ListViewItem>().Any(i => i.Text == "Connection Status" && i.SubItems[1].Text == "Off"));
+                Assert.DoesNotContain("Connection Uptime", view.Items.Cast<ListViewItem>().ToDictionary(i => i.Text).Keys);
                 info.Close();
                 Assert.Equal("One@USEast", rows["Username"]);
                 Assert.Equal("useast.battle.net", rows["Server"]);
