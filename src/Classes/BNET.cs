@@ -491,8 +491,7 @@ namespace Ixviren.Classes
                             // Convert.ToChar(string) needs a string of exactly one character,
                             // which this branch assumes; for "!" the code 33 yields "[ Alt + 033 ]
                             // ", while a code such as 126 is shown unpadded.
-                            char cret = System.Convert.ToChar(bot.set.trigger);
-                            int iret = (int)cret;
+                            int iret = System.Convert.ToChar(bot.set.trigger);
                             if (iret < 100)
                             {
                                 bot.qtadd("Trigger is set to " + bot.set.trigger + " [ Alt + 0" + iret + " ] ", false, user);
@@ -529,7 +528,6 @@ namespace Ixviren.Classes
                     // "; " separator, and pieces of one character or less are not run.
                     if (cmd.Contains(";"))
                     {
-                        char[] splitter = "; ".ToCharArray();
                         string[] commands = cmd.Split(';');
                         for (int i = 0; i != commands.Length; i++)
                         {
@@ -698,8 +696,7 @@ namespace Ixviren.Classes
                         }
                         else
                         {
-                            char cret = System.Convert.ToChar(bot.set.trigger);
-                            int iret = (int)cret;
+                            int iret = System.Convert.ToChar(bot.set.trigger);
                             if (iret < 100)
                             {
                                 bot.qtadd("Trigger is set to " + bot.set.trigger + " [ Alt + 0" + iret + " ] ", false, user);
@@ -728,7 +725,6 @@ namespace Ixviren.Classes
 
                     if (cmd.Contains(";"))
                     {
-                        char[] splitter = "; ".ToCharArray();
                         string[] commands = cmd.Split(';');
                         for (int i = 0; i != commands.Length; i++)
                         {
@@ -833,12 +829,9 @@ namespace Ixviren.Classes
             // Normalised name for lookups; the raw e.User.Username is what the ban commands below
             // send.
             string user =bot.server.formatname(e.User.Username);
-            string[] stat = e.User.Stats.LiteralText.Split(' ');
-            long time;
-            DateTime t = DateTime.Now;
             // One timestamp is taken for the whole join, so every comparison below uses the same
             // instant.
-            time = t.Ticks;
+            long time = DateTime.Now.Ticks;
             //automod
             clsChannel me = bot.chan.Find(u => u.username.ToLower() == user.ToLower());
             // A first-time user gets a fresh entry with bantime 0 and banned false, and skips the
@@ -921,7 +914,7 @@ namespace Ixviren.Classes
                             // Writes a plain "Ban7" marker to bot.TheRTB whenever ping-ban
                             // checking runs.
                             r.rtbADD(bot.TheRTB, new message(Color.Red, "Ban7"));
-                            int userping = System.Convert.ToInt32(e.User.Ping);
+                            int userping = e.User.Ping;
                             string op = null;
                             // pingbans holds rules made of an operator character followed by a
                             // number, comma-separated; with ">500,<1" a ping of 600 matches ">500"
@@ -1061,15 +1054,10 @@ namespace Ixviren.Classes
         }
         void client_UserProfileReceived(object sender, UserProfileEventArgs e)
         {
-            bool desc = false;
             // A full profile dialog opens only when sex, location or description is present; other
             // replies, such as the bot's own login request, produce only a log header and the time
             // lines below.
             if (e.Profile.Contains(UserProfileKey.Sex) || e.Profile.Contains(UserProfileKey.Location) || e.Profile.Contains(UserProfileKey.Description))
-            {
-                desc = true;
-            }
-            if (desc)
             {
                 frmBot.EmptyDelegate ed = new frmBot.EmptyDelegate(
                 delegate
@@ -1184,7 +1172,6 @@ namespace Ixviren.Classes
         void client_UserShown(object sender, UserEventArgs e)
         {
             string user = bot.server.formatname(e.User.Username);
-            string[] stat = e.User.Stats.LiteralText.Split(' ');
             // Seeing its own name sets iamops to whether it has ops flags, as in every channel it joins.
             if (bot.server.formatname(bot.set.Username).ToLower() == user.ToLower())
             {
@@ -1406,8 +1393,7 @@ namespace Ixviren.Classes
                         }
                         else
                         {
-                            char cret = System.Convert.ToChar(bot.set.trigger);
-                            int iret = (int)cret;
+                            int iret = System.Convert.ToChar(bot.set.trigger);
                             if (iret < 100)
                             {
                                 bot.qtadd("Trigger is set to " + bot.set.trigger + " [ Alt + 0" + iret + " ] ", true, user);
@@ -1434,7 +1420,6 @@ namespace Ixviren.Classes
                     }
                     if (cmd.Contains(";"))
                     {
-                        char[] splitter = "; ".ToCharArray();
                         string[] commands = cmd.Split(';');
                         // Each piece is passed to bot.commands, and non-empty pieces after the first
                         // lose their leading character to match a "; " separator.
@@ -1472,7 +1457,6 @@ namespace Ixviren.Classes
         void client_UserFlagsChanged(object sender, UserEventArgs e)
         {
             string user = bot.server.formatname(e.User.Username);
-            string[] stat = e.User.Stats.LiteralText.Split(' ');
             // Like client_UserShown, a flags update on the bot's own name sets iamops to whether
             // it includes ops, so ops that are lost are known.
             if (bot.server.formatname(bot.set.Username).ToLower() == user.ToLower())
