@@ -445,60 +445,60 @@ namespace Ixviren.Classes
                         // 046]".
                         if (bot.set.trigger.Length > 1)
                         {
-                            char[] x = bot.set.trigger.ToCharArray();
-                            string trigare = "";
-                            for (int i = 0; i != x.Length; i++)
+                            char[] chars = bot.set.trigger.ToCharArray();
+                            string reply = "";
+                            for (int i = 0; i != chars.Length; i++)
                             {
-                                int trem = x[i];
+                                int code = chars[i];
                                 if (i == 0)
                                 {
-                                    if (trem < 100)
+                                    if (code < 100)
                                     {
-                                        trigare = "Trigger is set to " + bot.set.trigger + " [ Alt + 0" + trem + " ";
+                                        reply = "Trigger is set to " + bot.set.trigger + " [ Alt + 0" + code + " ";
                                     }
                                     else
                                     {
-                                        trigare = "Trigger is set to " + bot.set.trigger + " [ Alt + " + trem + " ";
+                                        reply = "Trigger is set to " + bot.set.trigger + " [ Alt + " + code + " ";
                                     }
                                 }
-                                else if (i == (x.Length - 1))
+                                else if (i == (chars.Length - 1))
                                 {
-                                    if (trem < 100)
+                                    if (code < 100)
                                     {
-                                        trigare = trigare + "0" + trem + "]";
+                                        reply = reply + "0" + code + "]";
                                     }
                                     else
                                     {
-                                        trigare = trigare + trem + "]";
+                                        reply = reply + code + "]";
                                     }
                                 }
                                 else
                                 {
-                                    if (trem < 100)
+                                    if (code < 100)
                                     {
-                                        trigare = trigare + "0" + trem + " ";
+                                        reply = reply + "0" + code + " ";
                                     }
                                     else
                                     {
-                                        trigare = trigare + trem + " ";
+                                        reply = reply + code + " ";
                                     }
                                 }
                             }
-                            bot.qtadd(trigare, false, user);
+                            bot.qtadd(reply, false, user);
                         }
                         else
                         {
                             // Convert.ToChar(string) needs a string of exactly one character,
                             // which this branch assumes; for "!" the code 33 yields "[ Alt + 033 ]
                             // ", while a code such as 126 is shown unpadded.
-                            int iret = System.Convert.ToChar(bot.set.trigger);
-                            if (iret < 100)
+                            int code = System.Convert.ToChar(bot.set.trigger);
+                            if (code < 100)
                             {
-                                bot.qtadd("Trigger is set to " + bot.set.trigger + " [ Alt + 0" + iret + " ] ", false, user);
+                                bot.qtadd("Trigger is set to " + bot.set.trigger + " [ Alt + 0" + code + " ] ", false, user);
                             }
                             else
                             {
-                                bot.qtadd("Trigger is set to " + bot.set.trigger + " [ Alt + " + iret + " ] ", false, user);
+                                bot.qtadd("Trigger is set to " + bot.set.trigger + " [ Alt + " + code + " ] ", false, user);
                             }
                         }
                     }
@@ -650,60 +650,60 @@ namespace Ixviren.Classes
                     {
                         if(bot.set.trigger.Length > 1)
                         {
-                            char[] x = bot.set.trigger.ToCharArray();
-                            string trigare = "";
-                            for (int i = 0; i != x.Length; i++)
+                            char[] chars = bot.set.trigger.ToCharArray();
+                            string reply = "";
+                            for (int i = 0; i != chars.Length; i++)
                             {
-                                int trem = x[i];
+                                int code = chars[i];
                                 if (i == 0)
                                 {
-                                    if (trem < 100)
+                                    if (code < 100)
                                     {
-                                        trigare = "Trigger is set to " + bot.set.trigger + " [ Alt + 0" + trem + " ";
+                                        reply = "Trigger is set to " + bot.set.trigger + " [ Alt + 0" + code + " ";
                                     }
                                     else
                                     {
-                                        trigare = "Trigger is set to " + bot.set.trigger + " [ Alt + " + trem + " ";
+                                        reply = "Trigger is set to " + bot.set.trigger + " [ Alt + " + code + " ";
                                     }
                                 }
-                                else if (i == (x.Length - 1))
+                                else if (i == (chars.Length - 1))
                                 {
-                                    if (trem < 100)
+                                    if (code < 100)
                                     {
-                                        trigare = trigare + "0" + trem + "]";
+                                        reply = reply + "0" + code + "]";
                                     }
                                     else
                                     {
-                                        trigare = trigare + trem + "]";
+                                        reply = reply + code + "]";
                                     }
                                 }
                                 else
                                 {
-                                    if (trem < 100)
+                                    if (code < 100)
                                     {
-                                        trigare = trigare + "0" + trem + " ";
+                                        reply = reply + "0" + code + " ";
                                     }
                                     else
                                     {
-                                        trigare = trigare + trem + " ";
+                                        reply = reply + code + " ";
                                     }
                                 }
                             }
                             // The false argument matches the emote handler, so the reply goes
                             // through the same path as other channel output rather than the
                             // whisper path.
-                            bot.qtadd(trigare, false, user);
+                            bot.qtadd(reply, false, user);
                         }
                         else
                         {
-                            int iret = System.Convert.ToChar(bot.set.trigger);
-                            if (iret < 100)
+                            int code = System.Convert.ToChar(bot.set.trigger);
+                            if (code < 100)
                             {
-                                bot.qtadd("Trigger is set to " + bot.set.trigger + " [ Alt + 0" + iret + " ] ", false, user);
+                                bot.qtadd("Trigger is set to " + bot.set.trigger + " [ Alt + 0" + code + " ] ", false, user);
                             }
                             else
                             {
-                                bot.qtadd("Trigger is set to " + bot.set.trigger + " [ Alt + " + iret + " ] ", false, user);
+                                bot.qtadd("Trigger is set to " + bot.set.trigger + " [ Alt + " + code + " ] ", false, user);
                             }
                         }
                     }
@@ -1015,10 +1015,10 @@ namespace Ixviren.Classes
                         {
                             // tbget returns the matching tag rule or null; a non-null result
                             // becomes the ban reason.
-                            string tret = bot.tbget(user);
-                            if (tret != null)
+                            string tag = bot.tbget(user);
+                            if (tag != null)
                             {
-                                bot.qtadd("/ban " + e.User.Username + " Tagban: " + tret, false, "");
+                                bot.qtadd("/ban " + e.User.Username + " Tagban: " + tag, false, "");
                                 me.banned = true;
                                 me.bantime = DateTime.Now.Ticks;
                             }
@@ -1077,24 +1077,24 @@ namespace Ixviren.Classes
                 // Time values come as two space-separated numbers: the first becomes the high 32
                 // bits and the optional second the low 32 bits of a Windows FILETIME, which
                 // FromFileTime turns into a DateTime.
-                string[] fileTimeLoTemp = e.Profile[UserProfileKey.AccountCreated].Split(' ');
-                UInt64 fileTime = ((UInt64)Convert.ToInt32(fileTimeLoTemp[0]) << 32) | (fileTimeLoTemp.Length > 1 ? Convert.ToUInt32(fileTimeLoTemp[1]) : 0);
-                DateTime dateCreated = DateTime.FromFileTime((long)fileTime).ToLocalTime();
-                logpro(bot, "AccountCreated: " + dateCreated.ToLongDateString() + " " + dateCreated.ToLongTimeString());
+                string[] fileTimeParts = e.Profile[UserProfileKey.AccountCreated].Split(' ');
+                UInt64 fileTime = ((UInt64)Convert.ToInt32(fileTimeParts[0]) << 32) | (fileTimeParts.Length > 1 ? Convert.ToUInt32(fileTimeParts[1]) : 0);
+                DateTime date = DateTime.FromFileTime((long)fileTime).ToLocalTime();
+                logpro(bot, "AccountCreated: " + date.ToLongDateString() + " " + date.ToLongTimeString());
             }
             if (e.Profile.Contains(UserProfileKey.LastLogon))
             {
-                string[] fileTimeLoTemp = e.Profile[UserProfileKey.LastLogon].Split(' ');
-                UInt64 fileTime = ((UInt64)Convert.ToInt32(fileTimeLoTemp[0]) << 32) | (fileTimeLoTemp.Length > 1 ? Convert.ToUInt32(fileTimeLoTemp[1]) : 0);
-                DateTime dateCreated = DateTime.FromFileTime((long)fileTime).ToLocalTime();
-                logpro(bot, "LastLogon: " + dateCreated.ToLongDateString() + " " + dateCreated.ToLongTimeString());
+                string[] fileTimeParts = e.Profile[UserProfileKey.LastLogon].Split(' ');
+                UInt64 fileTime = ((UInt64)Convert.ToInt32(fileTimeParts[0]) << 32) | (fileTimeParts.Length > 1 ? Convert.ToUInt32(fileTimeParts[1]) : 0);
+                DateTime date = DateTime.FromFileTime((long)fileTime).ToLocalTime();
+                logpro(bot, "LastLogon: " + date.ToLongDateString() + " " + date.ToLongTimeString());
             }
             if (e.Profile.Contains(UserProfileKey.LastLogoff))
             {
-                string[] fileTimeLoTemp = e.Profile[UserProfileKey.LastLogoff].Split(' ');
-                UInt64 fileTime = ((UInt64)Convert.ToInt32(fileTimeLoTemp[0]) << 32) | (fileTimeLoTemp.Length > 1 ? Convert.ToUInt32(fileTimeLoTemp[1]) : 0);
-                DateTime dateCreated = DateTime.FromFileTime((long)fileTime).ToLocalTime();
-                logpro(bot, "LastLogoff: " + dateCreated.ToLongDateString() + " " + dateCreated.ToLongTimeString());
+                string[] fileTimeParts = e.Profile[UserProfileKey.LastLogoff].Split(' ');
+                UInt64 fileTime = ((UInt64)Convert.ToInt32(fileTimeParts[0]) << 32) | (fileTimeParts.Length > 1 ? Convert.ToUInt32(fileTimeParts[1]) : 0);
+                DateTime date = DateTime.FromFileTime((long)fileTime).ToLocalTime();
+                logpro(bot, "LastLogoff: " + date.ToLongDateString() + " " + date.ToLongTimeString());
             }
             if (e.Profile.Contains(UserProfileKey.TotalTimeLogged))
             {
@@ -1272,7 +1272,7 @@ namespace Ixviren.Classes
 
         void client_InformationReceived(object sender, ServerChatEventArgs e)
         {
-            bool banned = false;
+            bool bannotice = false;
 
             // Ban notices are read by word position: in "Foo was banned by Bar", args[0] is the
             // user and args[2] is "banned" or "unbanned".
@@ -1284,52 +1284,52 @@ namespace Ixviren.Classes
                     string banstat = args[2].ToLower();
                     string user = bot.server.formatname(args[0].ToLower());
                     clsChannel me = bot.chan.Find(u => u.username.ToLower() == user.ToLower());
-                    bool banbool = false;
+                    bool isbanned = false;
                     if (banstat.Equals("banned"))
                     {
-                        banbool = true;
-                        banned = true;
+                        isbanned = true;
+                        bannotice = true;
                     }
                     if (banstat.Equals("unbanned"))
                     {
-                        banbool = false;
-                        banned = true;
+                        isbanned = false;
+                        bannotice = true;
                     }
-                    if (banned)
+                    if (bannotice)
                     {
                         if (me != null)
                         {
-                            me.banned = banbool;
+                            me.banned = isbanned;
                         }
                         else
                         {
                             // A ban notice for someone not in bot.chan creates an absent entry
                             // with bantime 0, so the banned flag is known if that user joins
                             // later.
-                            bot.chan.Add(new clsChannel(user, 0, "", false, false, "", 0,0,banbool));
+                            bot.chan.Add(new clsChannel(user, 0, "", false, false, "", 0,0,isbanned));
                         }
                     }
                 }
             }
             // With sweepban on, every other information line except the "Users in channel" header
             // is read as a list of one or two names and banned.
-            if (bot.sweepban && !banned && !e.Text.Contains("Users in channel"))
+            if (bot.sweepban && !bannotice && !e.Text.Contains("Users in channel"))
             {
-                string[] swees = e.Text.Split(',');
-                if (swees.Length > 1)
+                string[] names = e.Text.Split(',');
+                if (names.Length > 1)
                 {
-                    swees[0] = bot.fixsweepban(swees[0]);
+                    names[0] = bot.fixsweepban(names[0]);
                     // The second name starts after ", ", so its first character is dropped; "Foo,
                     // Bar" bans Foo and Bar after each passes through fixsweepban and formatname.
-                    swees[1] = bot.fixsweepban(swees[1].Substring(1));
-                    bot.qtadd("/ban " + bot.server.formatname(swees[0]) + " Sweepban", false, "");
-                    bot.qtadd("/ban " + bot.server.formatname(swees[1]) + " Sweepban", false, "");
+                    names[1] = bot.fixsweepban(names[1].Substring(1));
+                    bot.qtadd("/ban " + bot.server.formatname(names[0]) + " Sweepban", false, "");
+                    bot.qtadd("/ban " + bot.server.formatname(names[1]) + " Sweepban", false, "");
 
                 }
                 else
                 {
-                    swees[0] = bot.fixsweepban(swees[0]);
-                    bot.qtadd("/ban " + bot.server.formatname(swees[0]) + " Sweepban", false, "");
+                    names[0] = bot.fixsweepban(names[0]);
+                    bot.qtadd("/ban " + bot.server.formatname(names[0]) + " Sweepban", false, "");
                 }
             }
             if (bot.set.logging == true)
@@ -1350,57 +1350,57 @@ namespace Ixviren.Classes
                     {
                         if (bot.set.trigger.Length > 1)
                         {
-                            char[] x = bot.set.trigger.ToCharArray();
-                            string trigare = "";
-                            for (int i = 0; i != x.Length; i++)
+                            char[] chars = bot.set.trigger.ToCharArray();
+                            string reply = "";
+                            for (int i = 0; i != chars.Length; i++)
                             {
-                                int trem = x[i];
+                                int code = chars[i];
                                 if (i == 0)
                                 {
-                                    if (trem < 100)
+                                    if (code < 100)
                                     {
-                                        trigare = "Trigger is set to " + bot.set.trigger + " [ Alt + 0" + trem + " ";
+                                        reply = "Trigger is set to " + bot.set.trigger + " [ Alt + 0" + code + " ";
                                     }
                                     else
                                     {
-                                        trigare = "Trigger is set to " + bot.set.trigger + " [ Alt + " + trem + " ";
+                                        reply = "Trigger is set to " + bot.set.trigger + " [ Alt + " + code + " ";
                                     }
                                 }
-                                else if (i == (x.Length - 1))
+                                else if (i == (chars.Length - 1))
                                 {
-                                    if (trem < 100)
+                                    if (code < 100)
                                     {
-                                        trigare = trigare + "0" + trem + "]";
+                                        reply = reply + "0" + code + "]";
                                     }
                                     else
                                     {
-                                        trigare = trigare + trem + "]";
+                                        reply = reply + code + "]";
                                     }
                                 }
                                 else
                                 {
-                                    if (trem < 100)
+                                    if (code < 100)
                                     {
-                                        trigare = trigare + "0" + trem + " ";
+                                        reply = reply + "0" + code + " ";
                                     }
                                     else
                                     {
-                                        trigare = trigare + trem + " ";
+                                        reply = reply + code + " ";
                                     }
                                 }
                             }
-                            bot.qtadd(trigare, true, user);
+                            bot.qtadd(reply, true, user);
                         }
                         else
                         {
-                            int iret = System.Convert.ToChar(bot.set.trigger);
-                            if (iret < 100)
+                            int code = System.Convert.ToChar(bot.set.trigger);
+                            if (code < 100)
                             {
-                                bot.qtadd("Trigger is set to " + bot.set.trigger + " [ Alt + 0" + iret + " ] ", true, user);
+                                bot.qtadd("Trigger is set to " + bot.set.trigger + " [ Alt + 0" + code + " ] ", true, user);
                             }
                             else
                             {
-                                bot.qtadd("Trigger is set to " + bot.set.trigger + " [ Alt + " + iret + " ] ", true, user);
+                                bot.qtadd("Trigger is set to " + bot.set.trigger + " [ Alt + " + code + " ] ", true, user);
                             }
                         }
                     }
