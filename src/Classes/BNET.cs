@@ -553,8 +553,7 @@ namespace Ixviren.Classes
 
                 //AUTOMOD
                 clsChannel me = bot.chan.Find(u => u.username.ToLower() == user.ToLower());
-                // DateTime ticks are 100 ns, so 5000000 is 0.5 seconds and 10000000 is one second
-                // in the checks below.
+                // DateTime ticks are 100 ns, so 5000000 is 0.5 seconds in the checks below.
                 long time = DateTime.Now.Ticks;
                 // Moderation applies only while the bot has ops, to users with access level 0 or
                 // below who are not already marked banned and were not banned in the last 0.5
@@ -591,14 +590,14 @@ namespace Ixviren.Classes
                                 }
                                 else
                                 {
-                                    if ((time - me.lasttalk1) < 10000000)
+                                    if ((time - me.lasttalk1) < TimeSpan.TicksPerSecond)
                                     {
                                         bot.qtadd("/ban " + user + " Automod", false, null);
                                         me.bantime = time;
                                         me.banned = true;
                                         me.lasttalk = 0;
                                     }
-                                    else if ((time - me.lasttalk1) > 10000000)
+                                    else if ((time - me.lasttalk1) > TimeSpan.TicksPerSecond)
                                     {
                                         me.lasttalk = time;
                                         me.lasttalk1 = 0;
@@ -782,16 +781,16 @@ namespace Ixviren.Classes
                                 else
                                 {
                                     // Example: if the second line was at 10.0 s and the third
-                                    // arrives at 10.4 s, 4000000 ticks is under 10000000, so the
+                                    // arrives at 10.4 s, 4000000 ticks is under one second, so the
                                     // user is banned.
-                                    if ((time - me.lasttalk1) < 10000000)
+                                    if ((time - me.lasttalk1) < TimeSpan.TicksPerSecond)
                                     {
                                         bot.qtadd("/ban " + user + " Automod", false, null);
                                         me.bantime = time;
                                         me.banned =true;
                                         me.lasttalk = 0;
                                     }
-                                    else if ((time - me.lasttalk1) > 10000000)
+                                    else if ((time - me.lasttalk1) > TimeSpan.TicksPerSecond)
                                     {
                                         me.lasttalk = time;
                                         me.lasttalk1 = 0;
