@@ -321,14 +321,13 @@ namespace Ixviren
         private void client_UserJoined(object sender, UserEventArgs e)
         {
             string username = profile.bot.server.formatname(e.User.Username);
-            // This local named client hides the client field for the rest of the method.
-            string[] client = e.User.Stats.LiteralText.Split(' ');
+            string[] stats = e.User.Stats.LiteralText.Split(' ');
             ListViewItem listItem = new ListViewItem();
             listItem.Text = username;
             listItem.UseItemStyleForSubItems = false;
-            listItem.ImageIndex = profile.bot.clienticon(e, client);
+            listItem.ImageIndex = profile.bot.clienticon(e, stats);
             listItem.ForeColor = profile.bot.clientcolor(e);
-            listItem.ToolTipText = username + System.Environment.NewLine + "Client: " + e.User.Stats.Product.Name + System.Environment.NewLine + "Flags: " + e.User.Flags + System.Environment.NewLine + profile.bot.ftxt(e, client);
+            listItem.ToolTipText = username + System.Environment.NewLine + "Client: " + e.User.Stats.Product.Name + System.Environment.NewLine + "Flags: " + e.User.Flags + System.Environment.NewLine + profile.bot.ftxt(e, stats);
             ListViewItem.ListViewSubItem pingitem = new ListViewItem.ListViewSubItem();
             pingitem.Text = e.User.Ping.ToString();
             pingitem.ForeColor = profile.bot.getpingcolor(e.User.Ping);
@@ -347,12 +346,7 @@ namespace Ixviren
         /// </summary>
         private void client_UserProfileReceived(object sender, BNSharp.BattleNet.UserProfileEventArgs e)
         {
-            bool goahead = false; // to see if there is a profile  
-            if (e.Profile.Contains(BNSharp.BattleNet.UserProfileKey.Sex) || e.Profile.Contains(UserProfileKey.Location) || e.Profile.Contains(UserProfileKey.Description))
-            {
-                goahead = true;
-            }
-            if (!goahead)
+            if (!(e.Profile.Contains(BNSharp.BattleNet.UserProfileKey.Sex) || e.Profile.Contains(UserProfileKey.Location) || e.Profile.Contains(UserProfileKey.Description)))
             {
                 r.rtbADD(richTextBox1, new Ixviren.Structs.message(Color.BlueViolet, "Information for " + e.Profile.UserName));
             }
@@ -364,34 +358,31 @@ namespace Ixviren
                 // "30000000 5" the result is 30000000 shifted left 32, OR 5; a lone number is
                 // taken as the high half with a low half of 0.
                 ulong fileTime = ((ulong)Convert.ToInt32(ac[0])) << 32 | (ac.Length > 1 ? Convert.ToUInt32(ac[1]) : 0UL);
-                DateTime date = DateTime.FromFileTime((long)fileTime);
-                DateTime lol = date.ToLocalTime();
-                r.rtbADD(richTextBox1, new Ixviren.Structs.message(Color.BlueViolet, "AccountCreated: " + lol.ToLongDateString() + " " + lol.ToLongTimeString()));
+                DateTime date = DateTime.FromFileTime((long)fileTime).ToLocalTime();
+                r.rtbADD(richTextBox1, new Ixviren.Structs.message(Color.BlueViolet, "AccountCreated: " + date.ToLongDateString() + " " + date.ToLongTimeString()));
             }
             if (e.Profile.Contains(UserProfileKey.LastLogon))
             {
                 string[] ll = e.Profile[UserProfileKey.LastLogon].Split(' ');
                 // Decoded the same way as AccountCreated: high half, space, low half.
                 ulong fileTime = ((ulong)Convert.ToInt32(ll[0])) << 32 | (ll.Length > 1 ? Convert.ToUInt32(ll[1]) : 0UL);
-                DateTime date = DateTime.FromFileTime((long)fileTime);
-                DateTime lol = date.ToLocalTime();
-                r.rtbADD(richTextBox1, new Ixviren.Structs.message(Color.BlueViolet, "LastLogon: " + lol.ToLongDateString() + " " + lol.ToLongTimeString()));
+                DateTime date = DateTime.FromFileTime((long)fileTime).ToLocalTime();
+                r.rtbADD(richTextBox1, new Ixviren.Structs.message(Color.BlueViolet, "LastLogon: " + date.ToLongDateString() + " " + date.ToLongTimeString()));
             }
             if (e.Profile.Contains(UserProfileKey.LastLogoff))
             {
                 string[] ll = e.Profile[UserProfileKey.LastLogoff].Split(' ');
                 // Same high and low decoding as the other two time fields.
                 ulong fileTime = ((ulong)Convert.ToInt32(ll[0])) << 32 | (ll.Length > 1 ? Convert.ToUInt32(ll[1]) : 0UL);
-                DateTime date = DateTime.FromFileTime((long)fileTime);
-                DateTime lol = date.ToLocalTime();
-                r.rtbADD(richTextBox1, new Ixviren.Structs.message(Color.BlueViolet, "LastLogoff: " + lol.ToLongDateString() + " " + lol.ToLongTimeString()));
+                DateTime date = DateTime.FromFileTime((long)fileTime).ToLocalTime();
+                r.rtbADD(richTextBox1, new Ixviren.Structs.message(Color.BlueViolet, "LastLogoff: " + date.ToLongDateString() + " " + date.ToLongTimeString()));
             }
             if (e.Profile.Contains(UserProfileKey.TotalTimeLogged))
             {
                 // Read as a count of seconds; Days takes everything past 24 hours, so 90061 prints
                 // 1 day(s), 1 hour(s), 1 minutes(s), 1 second(s).
-                TimeSpan TimeCon; TimeCon = TimeSpan.FromSeconds(Convert.ToDouble(e.Profile[UserProfileKey.TotalTimeLogged]));
-                r.rtbADD(richTextBox1, new Ixviren.Structs.message(Color.BlueViolet, "TotalTimeLogged: " + TimeCon.Days + " day(s), " + TimeCon.Hours + " hour(s), " + TimeCon.Minutes + " minutes(s), " + TimeCon.Seconds + " second(s)."));
+                TimeSpan ts = TimeSpan.FromSeconds(Convert.ToDouble(e.Profile[UserProfileKey.TotalTimeLogged]));
+                r.rtbADD(richTextBox1, new Ixviren.Structs.message(Color.BlueViolet, "TotalTimeLogged: " + ts.Days + " day(s), " + ts.Hours + " hour(s), " + ts.Minutes + " minutes(s), " + ts.Seconds + " second(s)."));
             }
         }
         private void client_LoginFailed(object sender, LoginFailedEventArgs e)
@@ -421,7 +412,7 @@ namespace Ixviren
         private void client_UserShown(object sender, BNSharp.UserEventArgs e)
         {
             string username = profile.bot.server.formatname(e.User.Username);
-            string[] client = e.User.Stats.LiteralText.Split(' ');
+            string[] stats = e.User.Stats.LiteralText.Split(' ');
             // This control only ever sets iamops to true, here and in client_UserFlagsChanged;
             // nothing in it resets the flag.
             if (profile.bot.server.formatname(profile.bot.set.Username).ToLower() == username.ToLower() && profile.bot.isops(e)) { profile.bot.iamops = true; }
@@ -434,9 +425,9 @@ namespace Ixviren
                 ListViewItem listItem = new ListViewItem();
                 listItem.Text = username;
                 listItem.UseItemStyleForSubItems = false;
-                listItem.ImageIndex = profile.bot.clienticon(e, client);
+                listItem.ImageIndex = profile.bot.clienticon(e, stats);
                 listItem.ForeColor = profile.bot.clientcolor(e);
-                listItem.ToolTipText = username + System.Environment.NewLine + "Client: " + e.User.Stats.Product.Name + System.Environment.NewLine + "Flags: " + e.User.Flags + System.Environment.NewLine + profile.bot.ftxt(e, client);
+                listItem.ToolTipText = username + System.Environment.NewLine + "Client: " + e.User.Stats.Product.Name + System.Environment.NewLine + "Flags: " + e.User.Flags + System.Environment.NewLine + profile.bot.ftxt(e, stats);
                 ListViewItem.ListViewSubItem pingitem = new ListViewItem.ListViewSubItem();
                 pingitem.Text = e.User.Ping.ToString();
                 pingitem.ForeColor = profile.bot.getpingcolor(e.User.Ping);
@@ -500,7 +491,7 @@ namespace Ixviren
         private void client_UserFlagsChanged(object sender, BNSharp.UserEventArgs e)
         {
             string username = profile.bot.server.formatname(e.User.Username);
-            string[] client = e.User.Stats.LiteralText.Split(' ');
+            string[] stats = e.User.Stats.LiteralText.Split(' ');
             if (profile.bot.server.formatname(profile.bot.set.Username).ToLower() == username.ToLower() && profile.bot.isops(e))
             {
                 profile.bot.iamops = true;
@@ -510,9 +501,9 @@ namespace Ixviren
             ListViewItem listItem = new ListViewItem();
             listItem.Text = username;
             listItem.UseItemStyleForSubItems = false;
-            listItem.ImageIndex = profile.bot.clienticon(e, client);
+            listItem.ImageIndex = profile.bot.clienticon(e, stats);
             listItem.ForeColor = profile.bot.clientcolor(e);
-            listItem.ToolTipText = username + System.Environment.NewLine + "Client: " + e.User.Stats.Product.Name + System.Environment.NewLine + "Flags: " + e.User.Flags + System.Environment.NewLine + profile.bot.ftxt(e, client);
+            listItem.ToolTipText = username + System.Environment.NewLine + "Client: " + e.User.Stats.Product.Name + System.Environment.NewLine + "Flags: " + e.User.Flags + System.Environment.NewLine + profile.bot.ftxt(e, stats);
             ListViewItem.ListViewSubItem pingitem = new ListViewItem.ListViewSubItem();
             pingitem.Text = e.User.Ping.ToString();
             pingitem.ForeColor = profile.bot.getpingcolor(e.User.Ping);

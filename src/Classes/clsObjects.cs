@@ -84,7 +84,7 @@ namespace Ixviren.Classes
         /// Index into the GUI's image list: 0 ops, 9 Blizzard, 1-8 the product icons (5 unknown).
         /// WAR3 and W3XP users get their race and tier icon from the stat string's second word.
         /// </summary>
-        public int clienticon(UserEventArgs e, string[] client)
+        public int clienticon(UserEventArgs e, string[] stats)
         {
             if ((e.User.Flags & UserFlags.BlizzardRepresentative) != 0)
             {
@@ -95,11 +95,11 @@ namespace Ixviren.Classes
                 return 0;
             }
             string code = e.User.Stats.Product.ProductCode;
-            if ((code == "WAR3" || code == "W3XP") && client.Length > 1 && client[1].Length == 4)
+            if ((code == "WAR3" || code == "W3XP") && stats.Length > 1 && stats[1].Length == 4)
             {
                 // The icon code is reversed, so "2H3W" is W3H2: race letter, then tier.
-                char race = client[1][1];
-                int tier = client[1][0] - '0';
+                char race = stats[1][1];
+                int tier = stats[1][0] - '0';
                 if (code == "W3XP" && "HNORU".IndexOf(race) > -1 && tier >= 2 && tier <= 6)
                 {
                     return 31 + "HNORU".IndexOf(race) * 5 + tier - 2;
@@ -155,15 +155,15 @@ namespace Ixviren.Classes
         /// <summary>
         /// Tooltip text for WAR3 and W3XP users: the level and, when in one, the clan.
         /// </summary>
-        public string ftxt(UserEventArgs e, string[] client)
+        public string ftxt(UserEventArgs e, string[] stats)
         {
             string code = e.User.Stats.Product.ProductCode;
-            if ((code == "WAR3" || code == "W3XP") && client.Length > 2)
+            if ((code == "WAR3" || code == "W3XP") && stats.Length > 2)
             {
-                string txt = "Level: " + client[2];
-                if (client.Length > 3)
+                string txt = "Level: " + stats[2];
+                if (stats.Length > 3)
                 {
-                    char[] tag = client[3].ToCharArray();
+                    char[] tag = stats[3].ToCharArray();
                     Array.Reverse(tag);
                     txt = txt + Environment.NewLine + "Clan: " + new string(tag);
                 }
