@@ -5,124 +5,124 @@ using Ixviren.Structs;
 namespace Ixviren.Classes
 {
     /// <summary>
-    /// Maps the connect server to a realm name (sm) and formats user names as name@realm, or with a
+    /// Maps the connect server to its realm and formats user names as name@realm, or with a
     /// gateway suffix for WAR3 and W3XP.
     /// </summary>
     public class clsServer
     {
-        public string sm;
+        public string realm;
         public string product;
         /// <summary>
-        /// server and theconvert are parallel lists, so entry i of server maps to entry i of
-        /// theconvert. Both exist only during the constructor and are set to null once sm is known.
+        /// server and realms are parallel lists, so entry i of server maps to entry i of
+        /// realms. Both exist only during the constructor and are set to null once realm is known.
         /// </summary>
         public ArrayList server = new ArrayList();
-        public ArrayList theconvert = new ArrayList();
+        public ArrayList realms = new ArrayList();
 
         public clsServer(string serv, string product)
         {
             // Hosts are stored in lower case because servermatch lower-cases its input before the
             // lookup.
-            server.Add("useast.battle.net".ToLower());
-            theconvert.Add("USEast");
-            server.Add("63.240.202.139".ToLower());
-            theconvert.Add("USEast");
+            server.Add("useast.battle.net");
+            realms.Add("USEast");
+            server.Add("63.240.202.139");
+            realms.Add("USEast");
             server.Add("63.240.202.138");
-            theconvert.Add("USEast");
-            server.Add("63.240.202.134".ToLower());
-            theconvert.Add("USEast");
-            server.Add("63.240.202.131".ToLower());
-            theconvert.Add("USEast");
-            server.Add("63.240.202.130".ToLower());
-            theconvert.Add("USEast");
-            server.Add("63.240.202.129".ToLower());
-            theconvert.Add("USEast");
-            server.Add("63.240.202.128".ToLower());
-            theconvert.Add("USEast");
-            server.Add("63.240.202.127".ToLower());
-            theconvert.Add("USEast");
-            server.Add("63.240.202.126".ToLower());
-            theconvert.Add("USEast");
-            server.Add("63.240.202.122".ToLower());
-            theconvert.Add("USEast");
-            server.Add("63.240.202.121".ToLower());
-            theconvert.Add("USEast");
-            server.Add("63.240.202.120".ToLower());
-            theconvert.Add("USEast");
-            server.Add("uswest.battle.net".ToLower());
-            theconvert.Add("USWest");
-            server.Add("63.241.83.7".ToLower());
-            theconvert.Add("USWest");
-            server.Add("63.241.83.8".ToLower());
-            theconvert.Add("USWest");
-            server.Add("63.241.83.9".ToLower());
-            theconvert.Add("USWest");
-            server.Add("63.241.83.11".ToLower());
-            theconvert.Add("USWest");
-            server.Add("63.241.83.12".ToLower());
-            theconvert.Add("USWest");
-            server.Add("63.241.83.13".ToLower());
-            theconvert.Add("USWest");
-            server.Add("63.241.83.107".ToLower());
-            theconvert.Add("USWest");
-            server.Add("63.241.83.108".ToLower());
-            theconvert.Add("USWest");
-            server.Add("63.241.83.109".ToLower());
-            theconvert.Add("USWest");
-            server.Add("63.241.83.110".ToLower());
-            theconvert.Add("USWest");
-            server.Add("63.241.83.111".ToLower());
-            theconvert.Add("USWest");
-            server.Add("63.241.83.112".ToLower());
-            theconvert.Add("USWest");
-            server.Add("europe.battle.net".ToLower());
-            theconvert.Add("Europe");
-            server.Add("213.248.106.200".ToLower());
-            theconvert.Add("Europe");
-            server.Add("213.248.106.201".ToLower());
-            theconvert.Add("Europe");
-            server.Add("213.248.106.202".ToLower());
-            theconvert.Add("Europe");
-            server.Add("213.248.106.204".ToLower());
-            theconvert.Add("Europe");
-            server.Add("asia.battle.net".ToLower());
-            theconvert.Add("Asia");
-            server.Add("211.233.0.49".ToLower());
-            theconvert.Add("Asia");
-            server.Add("211.233.0.50".ToLower());
-            theconvert.Add("Asia");
-            server.Add("211.233.0.51".ToLower());
-            theconvert.Add("Asia");
-            server.Add("211.233.0.52".ToLower());
-            theconvert.Add("Asia");
-            server.Add("211.233.0.53".ToLower());
-            theconvert.Add("Asia");
-            server.Add("211.233.0.72".ToLower());
-            theconvert.Add("Asia");
-            server.Add("211.233.0.73".ToLower());
-            theconvert.Add("Asia");
-            server.Add("211.233.0.74".ToLower());
-            theconvert.Add("Asia");
-            server.Add("211.233.0.75".ToLower());
-            theconvert.Add("Asia");
-            server.Add("211.233.0.76".ToLower());
-            theconvert.Add("Asia");
-            server.Add("211.233.0.78".ToLower());
-            theconvert.Add("Asia");
-            server.Add("211.233.0.79".ToLower());
-            theconvert.Add("Asia");
-            server.Add("211.233.0.80".ToLower());
-            theconvert.Add("Asia");
+            realms.Add("USEast");
+            server.Add("63.240.202.134");
+            realms.Add("USEast");
+            server.Add("63.240.202.131");
+            realms.Add("USEast");
+            server.Add("63.240.202.130");
+            realms.Add("USEast");
+            server.Add("63.240.202.129");
+            realms.Add("USEast");
+            server.Add("63.240.202.128");
+            realms.Add("USEast");
+            server.Add("63.240.202.127");
+            realms.Add("USEast");
+            server.Add("63.240.202.126");
+            realms.Add("USEast");
+            server.Add("63.240.202.122");
+            realms.Add("USEast");
+            server.Add("63.240.202.121");
+            realms.Add("USEast");
+            server.Add("63.240.202.120");
+            realms.Add("USEast");
+            server.Add("uswest.battle.net");
+            realms.Add("USWest");
+            server.Add("63.241.83.7");
+            realms.Add("USWest");
+            server.Add("63.241.83.8");
+            realms.Add("USWest");
+            server.Add("63.241.83.9");
+            realms.Add("USWest");
+            server.Add("63.241.83.11");
+            realms.Add("USWest");
+            server.Add("63.241.83.12");
+            realms.Add("USWest");
+            server.Add("63.241.83.13");
+            realms.Add("USWest");
+            server.Add("63.241.83.107");
+            realms.Add("USWest");
+            server.Add("63.241.83.108");
+            realms.Add("USWest");
+            server.Add("63.241.83.109");
+            realms.Add("USWest");
+            server.Add("63.241.83.110");
+            realms.Add("USWest");
+            server.Add("63.241.83.111");
+            realms.Add("USWest");
+            server.Add("63.241.83.112");
+            realms.Add("USWest");
+            server.Add("europe.battle.net");
+            realms.Add("Europe");
+            server.Add("213.248.106.200");
+            realms.Add("Europe");
+            server.Add("213.248.106.201");
+            realms.Add("Europe");
+            server.Add("213.248.106.202");
+            realms.Add("Europe");
+            server.Add("213.248.106.204");
+            realms.Add("Europe");
+            server.Add("asia.battle.net");
+            realms.Add("Asia");
+            server.Add("211.233.0.49");
+            realms.Add("Asia");
+            server.Add("211.233.0.50");
+            realms.Add("Asia");
+            server.Add("211.233.0.51");
+            realms.Add("Asia");
+            server.Add("211.233.0.52");
+            realms.Add("Asia");
+            server.Add("211.233.0.53");
+            realms.Add("Asia");
+            server.Add("211.233.0.72");
+            realms.Add("Asia");
+            server.Add("211.233.0.73");
+            realms.Add("Asia");
+            server.Add("211.233.0.74");
+            realms.Add("Asia");
+            server.Add("211.233.0.75");
+            realms.Add("Asia");
+            server.Add("211.233.0.76");
+            realms.Add("Asia");
+            server.Add("211.233.0.78");
+            realms.Add("Asia");
+            server.Add("211.233.0.79");
+            realms.Add("Asia");
+            server.Add("211.233.0.80");
+            realms.Add("Asia");
 
-            // An unlisted server leaves sm null: it has no realm, so names are left as they are.
-            sm = servermatch(serv);
+            // An unlisted server leaves realm null: it has no realm, so names are left as they are.
+            realm = servermatch(serv);
             this.product = product;
 
             //'BACKEND RELEASE CLEANUP
             server.Clear();
             server = null;
-            theconvert.Clear();
-            theconvert = null;
+            realms.Clear();
+            realms = null;
         }
 
 
@@ -131,13 +131,13 @@ namespace Ixviren.Classes
         /// listed. For example, "USWest.Battle.net" gives "USWest". It needs the tables, which
         /// exist only inside the constructor.
         /// </summary>
-        public string servermatch(string server1)
+        public string servermatch(string host)
         {
-            server1 = server1.ToLower();
-            if (server.Contains(server1))
+            host = host.ToLower();
+            if (server.Contains(host))
             {
-                int index = server.IndexOf(server1);
-                return theconvert[index].ToString();
+                int index = server.IndexOf(host);
+                return realms[index].ToString();
             }
 
             else
@@ -173,13 +173,13 @@ namespace Ixviren.Classes
 
         /// <summary>
         /// True when the name already carries either suffix form, compared case-insensitively, or
-        /// when there is no realm to add. For example, with sm "USEast", both "bob@useast" and
+        /// when there is no realm to add. For example, with realm "USEast", both "bob@useast" and
         /// "bob@azeroth" match.
         /// </summary>
         public bool needfix(string username)
         {
             username = username.ToLower();
-            if (sm == null || username.Contains("@" + sm.ToLower()) || username.Contains(converttowar3(sm).ToLower()))
+            if (realm == null || username.Contains("@" + realm.ToLower()) || username.Contains(converttowar3(realm).ToLower()))
             {
                 return true;
             }
@@ -211,11 +211,11 @@ namespace Ixviren.Classes
             // products.
             if (product == "W3XP" || product == "WAR3")
             {
-                return (username + converttowar3(sm));
+                return (username + converttowar3(realm));
             }
             else
             {
-                return (username + "@" + sm);
+                return (username + "@" + realm);
             }
         }
 
@@ -240,7 +240,7 @@ namespace Ixviren.Classes
                 }
             }
             // An unlisted server has no realm, so there is no suffix to strip.
-            if (sm == null)
+            if (realm == null)
             {
                 return username;
             }
@@ -248,11 +248,11 @@ namespace Ixviren.Classes
             // produced is stripped.
             if (product == "W3XP" || product == "WAR3")
             {
-                return username.Replace(converttowar3(sm), null);
+                return username.Replace(converttowar3(realm), null);
             }
             else
             {
-                return username.Replace("@" + sm, null);
+                return username.Replace("@" + realm, null);
             }
         }
     }
