@@ -73,9 +73,9 @@ namespace Ixviren.Classes
         public byte[] Receive(byte[] buffer, int index, int length)
         {
             // The log shows the buffer's contents before the receive fills it.
-            string tmp = BitConverter.ToString(buffer);
-            string ascii = b.bot.Data_Hex_Asc(BitConverter.ToString(buffer).Replace("-", null));
-            b.bot.r.rtbADD(b.bot.TheRTB, new message(Color.Green, string.Format("Proxy module now receiving {0} {1}", tmp, ascii)));
+            string hex = BitConverter.ToString(buffer);
+            string ascii = b.bot.Data_Hex_Asc(hex.Replace("-", null));
+            b.bot.r.rtbADD(b.bot.TheRTB, new message(Color.Green, string.Format("Proxy module now receiving {0} {1}", hex, ascii)));
             return m_con.Receive(buffer, index, length);
         }
 
@@ -86,9 +86,9 @@ namespace Ixviren.Classes
 
         public void Send(byte[] data, int index, int length)
         {
-            string tmp = BitConverter.ToString(data);
-            string ascii = b.bot.Data_Hex_Asc(BitConverter.ToString(data).Replace("-", null));
-            b.bot.r.rtbADD(b.bot.TheRTB, new message(Color.Green, string.Format("Proxy module now sending {0} {1}", tmp, ascii)));
+            string hex = BitConverter.ToString(data);
+            string ascii = b.bot.Data_Hex_Asc(hex.Replace("-", null));
+            b.bot.r.rtbADD(b.bot.TheRTB, new message(Color.Green, string.Format("Proxy module now sending {0} {1}", hex, ascii)));
             m_con.Send(data, index, length);
         }
     }
