@@ -73,11 +73,16 @@ namespace Ixviren.Forms
         }
 
         /// <summary>
-        /// The clients connect once the window is up, so the selected tab's GUI has loaded and
-        /// wired its handlers.
+        /// The clients connect once the window is up and every tab has been shown once, so each
+        /// tab's GUI has loaded and wired its handlers.
         /// </summary>
         private void frmMain_Shown(object sender, EventArgs e)
         {
+            foreach (TabPage page in tabControl1.TabPages)
+            {
+                tabControl1.SelectedTab = page;
+            }
+            tabControl1.SelectedIndex = 0;
             bots.ForEach(b => b.client.Connect());
         }
 

@@ -20,6 +20,9 @@ namespace Backend.Tests
                 Assert.Equal(new[] { "One@USEast", "Two@USEast", "Three" }, Harness.Find<ListBox>(h.Main, "listBox1").Items.Cast<string>());
                 Assert.StartsWith(new interfaceControl().ver, h.MainLog);
                 Harness.Until(() => h.MainLog.Contains("Login accepted for: Two@USEast") && h.MainLog.Contains("Login accepted for: Three"));
+                // Every tab shows its own bot from the start, not only the one selected.
+                Harness.Until(() => h.Main.Controls.Find("listView1", true).Cast<ListView>().All(l => l.Items.Count == 3));
+                Assert.Contains("Login accepted for: Two@USEast", ((RichTextBox)h.Main.Controls.Find("richTextBox1", true)[1]).Text);
             }
         }
 
