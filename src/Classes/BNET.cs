@@ -1218,7 +1218,7 @@ namespace Ixviren.Classes
                 bot.firstjoin = false;
                 bot.currentchan = e.Text;
             }
-            else if (!bot.firstjoin && e.Text.ToLower() != bot.currentchan.ToLower() && e.Text.ToLower() != client.Settings.HomeChannel.ToLower())
+            else if (!bot.firstjoin && e.Text.ToLower() != bot.currentchan.ToLower() && e.Text.ToLower() != client.Settings.HomeChannel.ToLower() && e.Text.ToLower() != bot.joinchan.ToLower())
             {
                 bot.qtadd("/join " + bot.currentchan, false, null);
                 bot.currentchan = e.Text;

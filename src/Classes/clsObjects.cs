@@ -37,6 +37,11 @@ namespace Ixviren.Classes
         /// </summary>
         public long queuecount;
         public string currentchan;
+        /// <summary>
+        /// The channel the join command last asked for: JoinedChannel keeps the bot there, while
+        /// currentchan stays the channel it is in until the server lets it in.
+        /// </summary>
+        public string joinchan = "";
         public bool firstjoin;
         public bool iamops;
         public bool forcereconnect;
@@ -314,8 +319,7 @@ namespace Ixviren.Classes
                     qtadd("/" + w[0].ToLower() + " " + arg, false, null);
                     break;
                 case "join":
-                    // Set before the join, as GUI's /home does, so JoinedChannel keeps the bot there.
-                    currentchan = arg;
+                    joinchan = arg;
                     qtadd("/join " + arg, false, null);
                     break;
                 case "home":

@@ -48,7 +48,7 @@ namespace Backend.Tests
         [Fact]
         public void Commands_need_access_and_reply_the_way_they_came_in()
         {
-            using (Harness h = new Harness())
+            using (Harness h = new Harness(new ServerOptions { Restricted = { "Secret" } }))
             {
                 BNET b = h.Joined(Profile(h));
                 Peer master = h.User("Master");
@@ -72,6 +72,14 @@ namespace Backend.Tests
                     && Out(b, "Lockdown: Off", master, "TALK Modbot Lockdown: Off"));
                 Assert.False(b.bot.set.lockdown);
                 Assert.False(Queued(b, "/w Nobody"));
+
+                // A channel that refuses the bot: it stays home and does not ask again.
+                master.Say("/w " + Name + " !join Secret");
+                Harness.Until(() => BotLog(h).Contains("ERROR: Secret"), 40000);
+                Harness.Pump(1000);
+                Assert.Equal("Home", b.bot.currentchan);
+                Assert.False(Queued(b, "/join Secret"));
+                Assert.Contains(Name, h.Server.Members("Home"));
 
                 // Told to join another channel, the bot stays there.
                 master.Say("!join Other");
