@@ -183,7 +183,7 @@ namespace ChatServer
 
         /// <summary>
         /// Why the session may not join a channel, as a chat event id (0x0E does not exist,
-        /// 0x0F restricted, 0x13 error for a ban, 0x0D full), or 0 when it may.
+        /// 0x0F restricted, 0x13 error for a ban, 0x0D full, not counting the session's own place), or 0 when it may.
         /// </summary>
         internal uint JoinError(Session s, string name)
         {
@@ -191,7 +191,7 @@ namespace ChatServer
             if (Options.Missing.Contains(name, StringComparer.OrdinalIgnoreCase)) return 0x0E;
             if (Options.Restricted.Contains(name, StringComparer.OrdinalIgnoreCase)) return 0x0F;
             if (c != null && c.Bans.Contains(s.Name, StringComparer.OrdinalIgnoreCase)) return 0x13;
-            if (c != null && Options.FullSize > 0 && c.Members.Count >= Options.FullSize) return 0x0D;
+            if (c != null && Options.FullSize > 0 && c.Members.Count(m => m != s) >= Options.FullSize) return 0x0D;
             return 0;
         }
 

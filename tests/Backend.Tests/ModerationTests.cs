@@ -274,6 +274,7 @@ namespace Backend.Tests
             using (Harness h = new Harness(options))
             {
                 BNET b = h.Joined(Profile(h));
+                Peer guest = h.User("Guest");
                 h.User("P1", "Packed");
                 h.User("P2", "Packed");
                 Peer boss = h.User("Boss", "Club");
@@ -286,6 +287,8 @@ namespace Backend.Tests
                 Harness.Until(() => b.bot.queue.ToArray().Count(l => "/join Home".Equals(l)) == 3, 15000);
                 Assert.Equal("Home", b.bot.currentchan);
                 Assert.Equal(new[] { "P1", "P2" }, h.Server.Members("Packed"));
+                // Home is at the limit with the bot in it: its rejoins are let in all the same.
+                Harness.Until(() => guest.Lines.Count(l => l == "JOIN " + Name) == 3, 30000);
             }
         }
 
